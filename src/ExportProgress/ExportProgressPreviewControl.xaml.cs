@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using AFX.Tools;
+
+namespace Braveren.NGStudio.EditorComponents.Export.ExportProgress
+{
+    /// <summary>
+    /// Interaction logic for ExportProgressPreviewControl.xaml
+    /// </summary>
+    public partial class ExportProgressPreviewControl : UserControl
+    {
+        public ExportProgressPreviewControl()
+        {
+            InitializeComponent();
+        }
+
+
+    }
+}

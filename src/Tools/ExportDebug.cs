@@ -1,0 +1,66 @@
+using Braveren.AppFramework;
+using Braveren.AppFramework.WPF;
+using Braveren.LocalizationTools;
+using Braveren.NGStudio.EditorComponents.Export.ExportControlPanel;
+using Braveren.NGStudio.EditorComponents.Export.ExportControlPanel.MyDVD;
+using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
+using Braveren.NGStudio.EditorComponents.Export.Settings;
+using Braveren.NGStudio.EditorComponents.Export.Tools;
+using Braveren.NGStudio.EditorComponents.ExportUtil;
+using Braveren.PinnacleServices;
+using Braveren.AppFramework.Preferences;
+using Braveren.NGStudio.EditorComponents.ExportUtil.MyDVD;
+using Braveren.NGStudio.EditorComponents.Export.ExportSolution;
+using Braveren.AppFramework.MediaManager;
+using Braveren.NGStudio.EditorComponents.ExportUtil.Utils;
+using Braveren.AppFramework.Preferences.BraverenPreferences;
+using System.Windows.Forms;
+
+
+namespace Braveren.NGStudio.EditorComponents.Export.Tools
+{
+    public static class ExportDebug
+    {
+        private const uint USER_ID = 458;
+
+        /// <summary>
+        /// Write debug message
+        /// </summary>
+        /// <param name="user">user of export</param>
+        /// <param name="level">level</param>
+        /// <param name="message">message</param>
+        public static void Write(ExportDebugUser user, ExportDebugLevel level, string message)
+        {
+            ResDebug.wPrintf((uint)user, (uint)level, GetPrefix(level) + message + "\n");
+        }
+
+        /// <summary>
+        /// Write debug message
+        /// </summary>
+        /// <param name="level">level</param>
+        /// <param name="message">message</param>
+        public static void Write(ExportDebugLevel level, string message)
+        {
+            ResDebug.wPrintf(USER_ID, (uint)level, GetPrefix(level) + message + "\n");
+        }
+        public static void Write(ExportDebugLevel level, string source, string message)
+        {
+            ResDebug.wPrintf(USER_ID, (uint)level, GetPrefix(level) + source + ": " + message + "\n");
+        }
+
+        private static string GetPrefix(ExportDebugLevel level)
+        {
+            switch( level )
+            {
+                case ExportDebugLevel.Fatal:
+                    return "[F] ";
+                case ExportDebugLevel.Error:
+                    return "[E] ";
+                case ExportDebugLevel.Warning:
+                    return "[W] ";
+                default:
+                    return string.Empty;
+            }
+        }
+    }
+}
