@@ -623,7 +623,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
       {
         if (_targetDriveModel.LowDiscSpace)
         {
-          if (_exportStateManager.State == State.Export) //if exporting
+          if (_exportStateManager.State == ExportState.Running) //if exporting
           {
             // Stop exporting
             _exportStateManager.Stop();
@@ -680,7 +680,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
     public void BurnImage()
     {
       IList<string> pathList = new List<String>();
-      BurnImageType burnType = BurnImageType.DVD;
+      BurnImageType burnType = BurnImageType.DataDisk;
       IExportTool exportHelper = PublicInterface.Get<IExportTool>();
 
       string targetPath_ts = null;
@@ -710,12 +710,12 @@ namespace Braveren.NGStudio.EditorComponents.Export {
         if (System.IO.Directory.Exists(targetPath_ts))
         {
           pathList.Add(targetPath_ts); 
-          burnType = BurnImageType.DVDFolder;
+          burnType = BurnImageType.VideoTs;
         }
         else if( System.IO.Directory.Exists(targetPath_bd))
         {
           pathList.Add(targetPath_bd); 
-          burnType = BurnImageType.DVD;
+          burnType = BurnImageType.DataDisk;
         }
       }
       else if (this._controlPanelModel.LastExportResult == ExportResult.File)
@@ -723,7 +723,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
         if (File.Exists(this._controlPanelModel.TargetFilePath))
         {
           pathList.Add(this._controlPanelModel.TargetFilePath);
-          burnType = Path.GetExtension(this._controlPanelModel.TargetFilePath) == ".iso" ? BurnImageType.ISOFile : BurnImageType.DVD;
+          burnType = Path.GetExtension(this._controlPanelModel.TargetFilePath) == ".iso" ? BurnImageType.Iso : BurnImageType.DataDisk;
         }
       }
 
@@ -739,7 +739,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
     /// <param name="Hint"></param>
     private void OnFlushCache(object Hint) {
       if (Hint != null && Hint.ToString() == "OOM") {
-        if (_exportStateManager.State == State.Export) { //if exporting
+        if (_exportStateManager.State == ExportState.Running) { //if exporting
           _exportStateManager.Stop();
         }
 
@@ -827,7 +827,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
     /// Read data from export document
     /// </summary>
     private void UpdateExportDocument() {
-      if (_exportStateManager != null && _exportStateManager.State == State.Export) {
+      if (_exportStateManager != null && _exportStateManager.State == ExportState.Running) {
         return; // Do not refresh document while it is exporting
       }
 

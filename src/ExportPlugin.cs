@@ -14,8 +14,6 @@ using Braveren.ULServices;
 using System.ComponentModel;
 using Braveren.NGStudio.EditorComponents.Export.Settings;
 using System.IO;
-using Braveren.PinnacleServices.PinnacleAssetDb;
-using Braveren.NGStudio.EditorComponents.Export.Settings.DiskFormat;
 
 namespace Braveren.NGStudio.EditorComponents.Export
 {

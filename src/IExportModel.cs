@@ -14,8 +14,6 @@ using Braveren.NGStudio.EditorComponents.Export.ExportProgress;
 using Braveren.NGStudio.EditorComponents.Export.VideoPreview;
 using System.Windows.Threading;
 using Braveren.NGStudio.Api.Export;
-using Braveren.NGStudio.Api.Util;
-using Braveren.AppFramework.WPF.UndoRedo;
 
 namespace Braveren.NGStudio.EditorComponents.Export
 {

@@ -1,4 +1,3 @@
-using Braveren.NGStudio.ControlPanel.Codes.MessageBox;
 using Braveren.NGStudio.EditorComponents.Export.Controls;
 using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
 using Braveren.NGStudio.EditorComponents.Export.Tools;

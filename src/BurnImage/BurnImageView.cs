@@ -63,7 +63,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
         {
             get 
             {
-                return this.BurnImageModel.BurnImageType != BurnImageType.ImageFile &&
+                return this.BurnImageModel.BurnImageType != BurnImageType.Iso &&
                     this.BurnImageModel.State == BurnImageState.Ready;
             }
         }
@@ -426,7 +426,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
         {
             switch (e.BurnImageType)
             {
-                case BurnImageType.DataDvd:
+                case BurnImageType.DataDisk:
                     OpenFileDialog ofd = new OpenFileDialog();
                     ofd.Title = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.BurnImage.OpenDataFileDialog.Title");
                     ofd.Multiselect = true;
@@ -437,7 +437,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                         e.PathsReturn = new List<String>(ofd.FileNames);
                     }
                     break;
-                case BurnImageType.VideoTS:
+                case BurnImageType.VideoTs:
                     FolderBrowserDialog fbd = new FolderBrowserDialog();
                     fbd.Description = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.BurnImage.VideoTSFolderBrowserDialog.Description");
                     dialogResult = fbd.ShowDialog();
@@ -446,7 +446,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                         e.PathsReturn = new List<String>() { fbd.SelectedPath };
                     }
                     break;
-                case BurnImageType.ImageFile:
+                case BurnImageType.Iso:
                     OpenFileDialog iso = new OpenFileDialog();
                     iso.Title = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.BurnImage.OpenIsoFileDialog.Title");
                     iso.Multiselect = false;

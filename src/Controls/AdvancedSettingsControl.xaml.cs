@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Braveren.NGStudio.EditorComponents.Export.Model;
 
 namespace Braveren.NGStudio.EditorComponents.Export.Controls
 {

@@ -3,7 +3,6 @@ using Braveren.AppFramework;
 using Braveren.NGStudio.Api;
 using Braveren.AppFramework.WPF;
 using Braveren.PinnacleServices;
-using Braveren.NGStudio.EditorComponents.Export.ControlPanelMediaInfo;
 
 namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Braveren.NGStudio.EditorComponents.MyDVD;
 using Braveren.PinnacleServices;
 
 namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD

@@ -1,6 +1,5 @@
 using System;
 
-using Braveren.AppFramework.Serialization;
 using Braveren.PinnacleServices;
 
 namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD

@@ -5,7 +5,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.NGStudio.Api;
 using Braveren.PinnacleServices;
-using Braveren.NGStudio.EditorComponents.Utilities;
 using LocalizationHelper = Braveren.LocalizationTools.LocalizationHelper;
 using Braveren.NGStudio.JohanssonTools;
 

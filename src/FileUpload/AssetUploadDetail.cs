@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using Braveren.NGStudio.EditorComponents.Export.Upload;
 
 namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 {

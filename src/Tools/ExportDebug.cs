@@ -2,18 +2,10 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.LocalizationTools;
 using Braveren.NGStudio.EditorComponents.Export.ExportControlPanel;
-using Braveren.NGStudio.EditorComponents.Export.ExportControlPanel.MyDVD;
 using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
 using Braveren.NGStudio.EditorComponents.Export.Settings;
 using Braveren.NGStudio.EditorComponents.Export.Tools;
-using Braveren.NGStudio.EditorComponents.ExportUtil;
 using Braveren.PinnacleServices;
-using Braveren.AppFramework.Preferences;
-using Braveren.NGStudio.EditorComponents.ExportUtil.MyDVD;
-using Braveren.NGStudio.EditorComponents.Export.ExportSolution;
-using Braveren.AppFramework.MediaManager;
-using Braveren.NGStudio.EditorComponents.ExportUtil.Utils;
-using Braveren.AppFramework.Preferences.BraverenPreferences;
 using System.Windows.Forms;
 
 

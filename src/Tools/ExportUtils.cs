@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Operators.Settings;
 using Braveren.LocalizationTools;
 using Braveren.NGStudio.EditorComponents.Export.ExportControlPanel;
 using Braveren.NGStudio.EditorComponents.Export.Settings;
@@ -15,7 +14,6 @@ using Braveren.PinnacleServices;
 
 namespace Braveren.NGStudio.EditorComponents.Export.Tools
 {
-    using IApp = AppFramework.IApp;
     using MessageBox = System.Windows.MessageBox;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.NGStudio.EditorComponents.Export.Settings.ExportPanel;
 
 namespace Braveren.NGStudio.EditorComponents.Export.Settings.Metadata
 {
