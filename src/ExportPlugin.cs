@@ -270,9 +270,9 @@ namespace Braveren.NGStudio.EditorComponents.Export
                                 _CurrentEditor.Deactivate();
                                 _ActivateEditor = true;
                             }
-                            iet.Shutdown += new Action(exportTool_Shutdown);
                             if (iet != null)
                             {
+                                iet.Shutdown += new Action(exportTool_Shutdown);
                                 iet.Open(o as IDocument);
                             }
                         }
@@ -284,6 +284,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
         private void exportTool_Shutdown()
         {
+            PublicInterface.Get<IExportTool>().Shutdown -= exportTool_Shutdown;
             ExportCommand.State = false;
             if (_ActivateEditor && _CurrentEditor != null && !_CurrentEditor.IsActive)
             {

@@ -928,6 +928,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 UpdateDestinationArea();
                 UpdateTaskButtonsState();
                 UpdateBottomButtons();
+                OnPropertyChanged(string.Empty); // the preview and progress views are set: refresh the bindings
 
                 base.Initialize(info);
             }

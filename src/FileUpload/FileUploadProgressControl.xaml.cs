@@ -15,7 +15,9 @@ namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-
+            FileUploadView view = DataContext as FileUploadView;
+            if (view != null)
+                view.Cancel();
         }
     }
 }

@@ -1,0 +1,8 @@
+using Braveren.AppFramework.WPF;
+
+namespace Braveren.NGStudio.EditorComponents.Export.Settings.Metadata
+{
+    public interface IMetadataModel : IModel
+    {
+    }
+}
