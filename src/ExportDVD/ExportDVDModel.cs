@@ -49,6 +49,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
         private uint _mediaPlayTime;
         private uint _videoQuality;
         private bool _isEnoughSpace = true;
+        private bool _isTargetSizeSent;
 
         #endregion
 
@@ -351,7 +352,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
         {
             int targetSize = ReadParameter<int>(GetParameterSet(), ExportParameterIds.TargetSize);
             ExportParameterValue targetSizeType = _targetSizeTypes.FirstOrDefault(t => t.Value == targetSize);
-            if (targetSizeType != null && !targetSizeType.Equals(_selectedTargetSizeType))
+            if (targetSizeType == null && !_isTargetSizeSent)
+            {
+                // The document has no disc size yet: send the selected one, after this update
+                _isTargetSizeSent = true;
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => SelectTargetSizeType(_selectedTargetSizeType)));
+            }
+            else if (targetSizeType != null && !targetSizeType.Equals(_selectedTargetSizeType))
             {
                 _selectedTargetSizeType = targetSizeType;
                 OnPropertyChanged("SelectedTargetSizeType");
@@ -394,12 +401,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
 
         private void OnDeviceAccessStateChanged(object sender, EventArgs e)
         {
-            _dispatcher.BeginInvoke(new Action(UpdateExportDeviceWriters));
+            _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(UpdateExportDeviceWriters));
         }
 
         private void OnDeviceWriterStateChanged(object sender, EventArgs e)
         {
-            _dispatcher.BeginInvoke(new Action(() => OnPropertyChanged("SelectedDeviceWriterDescription")));
+            _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => OnPropertyChanged("SelectedDeviceWriterDescription")));
         }
 
         /// <summary>

@@ -24,10 +24,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExternalInterface
 
         /// <summary>
         /// Modal windows opened by this tool and not closed yet
+        /// (no WPF type in the fields: the tool is created where WPF may be missing, e.g. under Mono)
         /// </summary>
-        private readonly List<Window> _openWindows = new List<Window>();
+        private readonly List<object> _openWindows = new List<object>();
 
-        private ExportWindow _exportWindow;
         private IExportModel _exportModel;
         private View _exportView;
 
@@ -66,13 +66,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExternalInterface
             _exportView = (View)ModelViewManager.GetView(_exportModel, new MvViewHint(MvExpertLevel.Expert, "ExportView"));
             _exportView.Initialize(info);
 
-            _exportWindow = new ExportWindow();
-            _exportWindow.WindowStyle = WindowStyle.None;
-            _exportWindow.MainPresenter.Content = _exportView.UIElement;
-            _exportWindow.Closing += OnExportWindowClosing;
-            _exportWindow.Closed += OnExportWindowClosed;
+            ExportWindow exportWindow = new ExportWindow();
+            exportWindow.WindowStyle = WindowStyle.None;
+            exportWindow.MainPresenter.Content = _exportView.UIElement;
+            exportWindow.Closing += OnExportWindowClosing;
+            exportWindow.Closed += OnExportWindowClosed;
 
-            ShowModal(_exportWindow);
+            ShowModal(exportWindow);
         }
 
         #region Burn disc and upload (disc/burn/upload issue)
@@ -257,10 +257,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExternalInterface
         /// </summary>
         private void OnExportWindowClosed(object sender, EventArgs e)
         {
-            _exportWindow.Closing -= OnExportWindowClosing;
-            _exportWindow.Closed -= OnExportWindowClosed;
-            _exportWindow.MainPresenter.Content = null;
-            _exportWindow = null;
+            ExportWindow exportWindow = (ExportWindow)sender;
+            exportWindow.Closing -= OnExportWindowClosing;
+            exportWindow.Closed -= OnExportWindowClosed;
+            exportWindow.MainPresenter.Content = null;
 
             _exportView.Shutdown();
             _exportView = null;

@@ -61,7 +61,7 @@ namespace Braveren.AppFramework.WPF
 		}
 
 		/// <summary>
-		/// Creates a view for the model with the best-ranked factory (above NotSupported).
+		/// Creates a view for the model with the best-ranked factory (above Undesirable).
 		/// The view gets the model and creates its child views; the caller initializes it.
 		/// </summary>
 		public static IView GetView(IModel model, MvViewHint hint)
@@ -69,7 +69,7 @@ namespace Braveren.AppFramework.WPF
 			if (model == null)
 				return null;
 			IViewFactory best = null;
-			MvRanking bestRanking = MvRanking.NotSupported;
+			MvRanking bestRanking = MvRanking.Undesirable;
 			IViewFactory[] factories;
 			lock (_factories)
 				factories = _factories.ToArray();
