@@ -365,7 +365,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             OnPropertyChanged("UpdateTransformers");
 
             // The views select their items after this turn: select the default then
-            _dispatcher.BeginInvoke(new Action(SelectDefaultTransformer));
+            _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(SelectDefaultTransformer));
         }
 
         private void OnExportDocumentChanged(object sender, EventArgs e)

@@ -28,10 +28,12 @@ namespace Braveren.LocalizationTools
 			return key;
 		}
 
-		/// <summary>The (relative) location of the type's assembly's string dictionary.</summary>
+		/// <summary>The (relative) location of the string dictionary of the type's assembly: "&lt;assembly&gt;/&lt;resource&gt;".</summary>
 		public static Uri GetLocalizationDictionaryUri(Type type)
 		{
-			return new Uri(type.Assembly.GetName().Name + ";component/Strings.xaml", UriKind.Relative);
+			string resource = Array.Find(type.Assembly.GetManifestResourceNames(),
+				name => name.EndsWith(".Strings.resources", StringComparison.Ordinal));
+			return new Uri(type.Assembly.GetName().Name + "/" + resource, UriKind.Relative);
 		}
 
 		private static bool ScanNewAssemblies()

@@ -1,16 +1,14 @@
 // Stand-in for the NGStudio host: the property bag shown for an operator's parameter set.
-using Braveren.AppFramework;
+// The host's operator property editor is not rebuilt: the stand-in offers no editable bag (TheBag is null),
+// so the plug-in shows the preset details instead.
 using Braveren.PinnacleServices;
 
 namespace Braveren.NGStudio.EditorComponents.Util
 {
 	public class OperatorPropertyBag
 	{
-		/// <summary>TheBag is null when either argument is null.</summary>
 		public OperatorPropertyBag(IOperatorProperty property, IOperatorEditorDescription editorDescription)
 		{
-			if (property != null && editorDescription != null)
-				TheBag = new ValuePropertyBag { Name = editorDescription.name };
 		}
 
 		public object TheBag { get; private set; }
