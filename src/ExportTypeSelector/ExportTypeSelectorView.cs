@@ -197,6 +197,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
 
             InitializeExportTypes();
             SetDefaultSelection();
+            OnPropertyChanged("SelectedExportType");
 
             TypeSelectorModel.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
 

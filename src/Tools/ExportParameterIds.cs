@@ -5,14 +5,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
     /// </summary>
     public static class ExportParameterIds
     {
-        /// <summary>Exported streams (int, ExportFileStreams)</summary>
-        public const int FileStreams = 90;
-
         /// <summary>Target disc size (int, MB)</summary>
         public const int TargetSize = 300;
-
-        /// <summary>Disc name (string)</summary>
-        public const int DiscName = 301;
 
         /// <summary>Id of the device writer (int)</summary>
         public const int DeviceId = 302;
@@ -28,8 +22,5 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
 
         /// <summary>Video quality (int, 0..100)</summary>
         public const int VideoQuality = 306;
-
-        /// <summary>Title of the web export (string)</summary>
-        public const int WebTitle = 500;
     }
 }

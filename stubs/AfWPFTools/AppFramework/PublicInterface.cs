@@ -97,20 +97,5 @@ namespace Braveren.AppFramework
 					list.Remove(handler);
 			}
 		}
-
-		/// <summary>Calls every handler attached for T (used by the host).</summary>
-		public static void Raise<T>(object hint)
-		{
-			PublicEventHandler[] handlers;
-			lock (_handlers)
-			{
-				List<PublicEventHandler> list;
-				if (!_handlers.TryGetValue(typeof(T), out list))
-					return;
-				handlers = list.ToArray();
-			}
-			foreach (PublicEventHandler handler in handlers)
-				handler(hint);
-		}
 	}
 }

@@ -7,21 +7,15 @@ using System.Xml;
 
 namespace Braveren.AppFramework
 {
-	/// <summary>A named value of a <see cref="ValuePropertyBag"/>.</summary>
+	/// <summary>A value of a <see cref="ValuePropertyBag"/>, by id.</summary>
 	public abstract class ValueProperty
 	{
-		protected ValueProperty(string id, string name, string hint)
+		protected ValueProperty(string id)
 		{
 			Id = id;
-			Name = name;
-			Hint = hint;
 		}
 
 		public string Id { get; private set; }
-
-		public string Name { get; private set; }
-
-		public string Hint { get; private set; }
 
 		/// <summary>The value as stored in the bag's file.</summary>
 		internal abstract string Text { get; set; }
@@ -30,7 +24,7 @@ namespace Braveren.AppFramework
 	public class ValuePropertyString : ValueProperty
 	{
 		public ValuePropertyString(string id, string name, string hint, string value, bool visible, bool editable, bool readOnly, bool multiLine, string category, object tag)
-			: base(id, name, hint)
+			: base(id)
 		{
 			Value = value;
 		}
@@ -47,7 +41,7 @@ namespace Braveren.AppFramework
 	public class ValuePropertyBool : ValueProperty
 	{
 		public ValuePropertyBool(string id, string name, string hint, bool value, bool visible, bool editable, bool readOnly, object category, object tag)
-			: base(id, name, hint)
+			: base(id)
 		{
 			Value = value;
 		}
@@ -71,7 +65,7 @@ namespace Braveren.AppFramework
 		private readonly List<string> _items = new List<string>();
 
 		public ValuePropertyItemList(string id, string name, string hint, bool visible, bool editable, bool readOnly, object category, object tag)
-			: base(id, name, hint)
+			: base(id)
 		{
 		}
 

@@ -77,7 +77,7 @@ namespace CloudStoragePicker
 
 		internal Picker(string name)
 		{
-			_root = new LocalCloudFolder(Path.Combine(Path.Combine(Path.Combine(Path.GetTempPath(), "NGStudio-StandIn"), "Cloud"), name), null);
+			_root = new LocalCloudFolder(Braveren.AppFramework.StandIn.StandInCloudConnector.CloudFolder(name), null);
 		}
 
 		/// <summary>The local stand-in user is always signed in.</summary>

@@ -64,7 +64,7 @@ namespace GLSS
 		{
 			_cancelled = false;
 			string folder = !string.IsNullOrEmpty(parentId) && Directory.Exists(parentId) ? parentId
-				: Path.Combine(Path.Combine(Path.Combine(Path.GetTempPath(), "NGStudio-StandIn"), "Cloud"), "Service" + _serviceIndex);
+				: Braveren.AppFramework.StandIn.StandInCloudConnector.CloudFolder("Service" + _serviceIndex);
 			new Thread(() => Upload(file, Path.Combine(folder, Path.GetFileName(file)))) { IsBackground = true }.Start();
 		}
 
@@ -86,7 +86,7 @@ namespace GLSS
 							break;
 						copy.Write(buffer, 0, read);
 						done += read;
-						Report(USSUploadState.UPLOADING, source.Length == 0 ? 100 : 100.0 * done / source.Length);
+						Report(USSUploadState.UPLOADING, 100.0 * done / source.Length);
 					}
 				}
 				if (_cancelled)

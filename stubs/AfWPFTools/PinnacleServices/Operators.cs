@@ -6,8 +6,7 @@ namespace Braveren.PinnacleServices
 {
 	public enum ConditionAction
 	{
-		Enable,
-		Disable
+		Enable
 	}
 
 	public interface IConditionEnvironment
@@ -78,13 +77,6 @@ namespace Braveren.PinnacleServices
 	/// <summary>A parameter value; the typed value is in <see cref="TypedParameterValue{T}"/>.</summary>
 	public abstract class ParameterValue
 	{
-		protected ParameterValue(ParameterType type)
-		{
-			Type = type;
-		}
-
-		public ParameterType Type { get; private set; }
-
 		/// <summary>The value, boxed.</summary>
 		public abstract object RawValue { get; }
 	}
@@ -92,7 +84,6 @@ namespace Braveren.PinnacleServices
 	public class TypedParameterValue<T> : ParameterValue
 	{
 		public TypedParameterValue(ParameterType type, T value)
-			: base(type)
 		{
 			Value = value;
 		}
@@ -110,12 +101,9 @@ namespace Braveren.PinnacleServices
 		public ParameterPoint(ParameterValue value, MTime time)
 		{
 			Value = value;
-			Time = time;
 		}
 
 		public ParameterValue Value { get; private set; }
-
-		public MTime Time { get; private set; }
 	}
 
 	public enum InterpolationTypes

@@ -118,20 +118,12 @@ namespace Braveren.AppFramework.StandIn
 		public DbRecord Record { get; private set; }
 	}
 
-	/// <summary>An item action or (without label and callback) a separator registered with the library.</summary>
-	public class StandInItemAction
+	/// <summary>An item action or (without callback) a separator registered with the library.</summary>
+	internal class StandInItemAction
 	{
-		public AssetTypeSet Types { get; set; }
-
-		public string Id { get; set; }
-
-		public string Label { get; set; }
-
 		public Delegate Callback { get; set; }
 
 		public int Order { get; set; }
-
-		public ItemActionOptions Options { get; set; }
 	}
 
 	/// <summary>The media library: keeps the registered item actions; the host or a test sets the selection.</summary>
@@ -154,25 +146,14 @@ namespace Braveren.AppFramework.StandIn
 
 		public IList<IDbObject> SelectedDbObjects { get; set; }
 
-		/// <summary>The registered actions and separators by order.</summary>
-		public IList<StandInItemAction> Actions
-		{
-			get
-			{
-				List<StandInItemAction> actions = new List<StandInItemAction>(_actions);
-				actions.Sort((a, b) => a.Order.CompareTo(b.Order));
-				return actions;
-			}
-		}
-
 		public void RegisterSeparatorAction(AssetTypeSet types, int order, ItemActionOptions options)
 		{
-			_actions.Add(new StandInItemAction { Types = types, Order = order, Options = options });
+			_actions.Add(new StandInItemAction { Order = order });
 		}
 
 		public void RegisterItemAction(AssetTypeSet types, string id, string label, ItemActionCallback callback, int order, ItemActionOptions options)
 		{
-			_actions.Add(new StandInItemAction { Types = types, Id = id, Label = label, Callback = callback, Order = order, Options = options });
+			_actions.Add(new StandInItemAction { Callback = callback, Order = order });
 		}
 
 		public void UnregisterSeparatorAction(int order)

@@ -73,8 +73,6 @@ namespace Braveren.AppFramework.StandIn
 			}
 		}
 
-		public bool IsDisposed { get; private set; }
-
 		public void NotifyDeviceChanged(NotifyReason reason, string drive)
 		{
 			Record("Device", reason, drive);
@@ -85,9 +83,9 @@ namespace Braveren.AppFramework.StandIn
 			Record("Media", reason, drive);
 		}
 
+		/// <summary>Holds nothing to release.</summary>
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 
 		private void Record(string kind, NotifyReason reason, string drive)

@@ -72,16 +72,6 @@ namespace Braveren.AppFramework.StandIn
 	{
 	}
 
-	public class StandInEffect : IEffect
-	{
-		public StandInEffect(string name)
-		{
-			Name = name;
-		}
-
-		public string Name { get; private set; }
-	}
-
 	/// <summary>A media file of the library opened as a clip.</summary>
 	public class StandInClip : StandInMediaObject, IBaseClip
 	{

@@ -83,17 +83,11 @@ namespace Braveren.AppFramework.StandIn
 		}
 	}
 
-	/// <summary>Records the import jobs: the job summary, the bytes reported and the imported files.</summary>
+	/// <summary>Records the imported files; the host's import job tracking (summary, progress) is not rebuilt.</summary>
 	public class StandInMediaImportAccess : IMediaImportAccess
 	{
 		private readonly List<string> _importedFiles = new List<string>();
 		private string _preparedFile;
-
-		public MediaImportJobSummary Job { get; private set; }
-
-		public bool IsJobOpen { get; private set; }
-
-		public long ReportedBytes { get; private set; }
 
 		public IList<string> ImportedFiles
 		{
@@ -102,9 +96,6 @@ namespace Braveren.AppFramework.StandIn
 
 		public void BeginJob(MediaImportJobSummary summary)
 		{
-			Job = summary;
-			ReportedBytes = 0;
-			IsJobOpen = true;
 		}
 
 		public void PrepareFileImport(string path, MediaImportFileMetaData meta)
@@ -114,7 +105,6 @@ namespace Braveren.AppFramework.StandIn
 
 		public void ReportProgress(long bytes)
 		{
-			ReportedBytes = bytes;
 		}
 
 		/// <summary>Imports the prepared file; throws MediaImportException when none is prepared.</summary>
@@ -128,7 +118,6 @@ namespace Braveren.AppFramework.StandIn
 
 		public void EndJob()
 		{
-			IsJobOpen = false;
 		}
 	}
 }

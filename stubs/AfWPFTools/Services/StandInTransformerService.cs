@@ -218,6 +218,7 @@ namespace Braveren.AppFramework.StandIn
 			{
 				Raise(DisplayError, new DisplayErrorEventArgs(ex.Message, ErrorHandlerConstants.MB_ICONERROR));
 			}
+			_worker = null; // the next render may start as soon as this one is reported finished
 			Raise(TransformationFinished, new TransformationFinishedEventArgs(succeeded));
 		}
 
