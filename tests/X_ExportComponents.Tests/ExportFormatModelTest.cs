@@ -17,27 +17,24 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		}
 
 		[Fact]
-		public void ChoosingAFormatSelectsItAndAppliesItsDefaultPresetToTheDocument()
+		public void ChoosingTheExportTypeSelectsItsFormatAndAppliesTheDefaultPresetToTheDocument()
 		{
 			TestExportRoot root = TestExportRoot.Create(600);
 			IExportFormatModel format = root.ExportFormatModel;
-			List<string> changes = new List<string>();
-			format.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
 
 			IOperatorTypeDescription dvd = Assert.Single(format.GetTransformers());
-			format.SetTransformer(dvd.ID);
-
 			Assert.Equal(dvd.ID, format.GetTransformer());
 			Assert.Equal(dvd.ID, root.Collection.Transformer);
 			Assert.Equal(dvd.Presets, format.GetPresets());
 			Assert.Same(dvd.Presets[0], format.GetPreset());
 			Assert.Same(dvd.Presets[0], root.Collection.Preset);
-			Assert.Contains("SelectedTransformer", changes);
-			Assert.Contains("SelectedPreset", changes);
 
+			List<string> changes = new List<string>();
+			format.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
 			format.SetPreset(1202);
 			Assert.Equal(1202, format.GetPreset().PresetID);
 			Assert.Equal(6000000, root.Collection.Bitrate);
+			Assert.Contains("SelectedPreset", changes);
 		}
 
 		[Fact]

@@ -27,17 +27,19 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 			_sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence(_document.Context, "Export");
 			Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 			_document.Changed += (sender, e) => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => ExportDocumentChanged?.Invoke(this, EventArgs.Empty)));
+			AddNestedModel(ExportTypeSelectorModel = new ExportTypeSelector.ExportTypeSelectorModel());
 			AddNestedModel(ExportFormatModel = new Settings.ExportFormat.ExportFormatModel());
 			AddNestedModel(ExportDVDModel = new ExportDVD.ExportDVDModel());
 		}
 
-		/// <summary>An initialized root with the DVD export type chosen.</summary>
+		/// <summary>An initialized root with the DVD export type chosen (the format model then selects its default format).</summary>
 		public static TestExportRoot Create(int seconds)
 		{
+			PublicInterface.Publish<IExportSettingsManager>(new ExportSettingsStorage.ExportSettingsManager());
 			TestExportRoot root = new TestExportRoot(seconds);
 			root.Initialize(new MVCInfo());
-			// the type selector's part (its TargetType change reaches ExportFormatModel by BeginInvoke(Delegate): not on Mono)
-			PublicInterface.Get<ITransformerService>().TargetType = ExporterDefines.DvdTargetGuid;
+			root.ExportTypeSelectorModel.TargetType = ExporterDefines.DvdTargetGuid;
+			Pump();
 			return root;
 		}
 
@@ -46,7 +48,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		public IExportCollection ExportCollection => Collection;
 		public IExportFormatModel ExportFormatModel { get; }
 		public IExportDVDModel ExportDVDModel { get; }
-		public ExportTypeSelector.IExportTypeSelectorModel ExportTypeSelectorModel { get; } = new ExportTypeSelector.ExportTypeSelectorModel();
+		public ExportTypeSelector.IExportTypeSelectorModel ExportTypeSelectorModel { get; }
 		public event EventHandler ExportDocumentChanged;
 
 		/// <summary>Runs the queued dispatcher operations.</summary>
