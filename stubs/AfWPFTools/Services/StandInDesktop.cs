@@ -172,7 +172,7 @@ namespace Braveren.AppFramework.StandIn
 		}
 	}
 
-	/// <summary>The preview player: Load shows a document (its duration, and an export collection's mark in/out).</summary>
+	/// <summary>The preview player: Load shows a document (its duration, and an export collection's mark in/out). The host's player and its view (video rendering) are not rebuilt: no view factory is registered for it.</summary>
 	public class StandInPreviewMediaPlayerModel : Model, IPreviewMediaPlayerModel
 	{
 		private readonly StandInTransport _transport = new StandInTransport();
