@@ -371,7 +371,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                         responce = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", message, LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
                     }
 
-                    if (responce == ErrorModalResponse.No)
+                    if (responce != ErrorModalResponse.Cancel)
                     {
                         shutdownCloudService();
                         _exportStateManager.Stop();
@@ -719,7 +719,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                     {
                         responce = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/CancelExportMessage"), LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
                     }
-                    if (responce == ErrorModalResponse.No)
+                    if (responce != ErrorModalResponse.Cancel)
                     {
                         shutdownCloudService();
                         _exportStateManager.Stop();

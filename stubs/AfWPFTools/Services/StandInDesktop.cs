@@ -172,11 +172,12 @@ namespace Braveren.AppFramework.StandIn
 		}
 	}
 
-	/// <summary>The preview player: Load shows a document (its duration, and an export collection's mark in/out). The host's player and its view (video rendering) are not rebuilt: no view factory is registered for it.</summary>
+	/// <summary>The preview player: Load shows a document (its duration, and an export collection's mark in/out); Unload releases it and keeps what it showed. The host's player and its view (video rendering) are not rebuilt: no view factory is registered for it.</summary>
 	public class StandInPreviewMediaPlayerModel : Model, IPreviewMediaPlayerModel
 	{
 		private readonly StandInTransport _transport = new StandInTransport();
 		private bool _enableMarkInOut;
+		private IDocument _document;
 
 		public bool EnableMarkInOut
 		{
@@ -199,6 +200,7 @@ namespace Braveren.AppFramework.StandIn
 
 		public void Load(IDocument document)
 		{
+			_document = document;
 			IObjectSnapshot root = document.GetObject(document.RootObjectId);
 			IExportCollection collection = root != null ? root.As<IExportCollection>() : null;
 			StandInMediaObject media = root != null ? root.As<StandInMediaObject>() : null;
@@ -206,9 +208,10 @@ namespace Braveren.AppFramework.StandIn
 				collection != null ? collection.MarkIn : MTime.Zero, collection != null ? (MTime?)collection.MarkOut : null);
 		}
 
+		/// <summary>Releases the document; the duration and marks it showed stay (the plug-in reads them again while it exports).</summary>
 		public void Unload()
 		{
-			Show(MTime.Zero, MTime.Zero, null);
+			_document = null;
 		}
 
 		private void Show(MTime duration, MTime markIn, MTime? markOut)
