@@ -17,7 +17,7 @@ using System.IO;
 
 namespace Braveren.NGStudio.EditorComponents.Export
 {
-    class ExportPlugin
+    public class ExportPlugin
     {
         static private AssetTypeSet ExportableAssetTypes;
         internal IEditorModel _CurrentEditor;
@@ -81,6 +81,10 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 irlm.RegisterSeparatorAction(assetTypeList, 299, ItemActionOptions.MultipleObjects);
                 irlm.RegisterItemAction(ExportableAssetTypes, "export", StringTranslator.GetString("exportString"), new ItemActionCallback(OnItemExport), 300, ItemActionOptions.MultipleObjects);
                 irlm.RegisterItemAction(irlm.FileAssetTypes, "burnDisc", StringTranslator.GetString("burnDiscString"), new ItemActionCallback(OnItemBurnDisc), 301, ItemActionOptions.MultipleObjects);
+                if (iph != null && iph.IsFeatureEnabled(PixieFeatureenum.CloudConnectorBraverenEditors))
+                {
+                    irlm.RegisterItemAction(irlm.FileAssetTypes, "upload", StringTranslator.GetString("uploadCloudString"), new CreateItemActionsCallback(OnItemCreateUploadProviders), 302, ItemActionOptions.MultipleObjects);
+                }
             }
         }
 

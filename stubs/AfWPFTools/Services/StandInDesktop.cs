@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Braveren.AppFramework.WPF;
 using Braveren.NGStudio.Api;
 using Braveren.PinnacleServices;
@@ -119,14 +120,19 @@ namespace Braveren.AppFramework.StandIn
 	}
 
 	/// <summary>An item action or (without callback) a separator registered with the library.</summary>
-	internal class StandInItemAction
+	public class StandInItemAction
 	{
+		public string Id { get; set; }
+
+		public string Label { get; set; }
+
+		/// <summary>An ItemActionCallback, a CreateItemActionsCallback (returns the actions to offer) or null.</summary>
 		public Delegate Callback { get; set; }
 
 		public int Order { get; set; }
 	}
 
-	/// <summary>The media library: keeps the registered item actions; the host or a test sets the selection.</summary>
+	/// <summary>The media library: keeps the registered item actions for the host to list; the host or a test sets the selection.</summary>
 	public class StandInLibraryModel : IRichLibraryModel, IMediaLibraryModel
 	{
 		private readonly List<StandInItemAction> _actions = new List<StandInItemAction>();
@@ -146,6 +152,12 @@ namespace Braveren.AppFramework.StandIn
 
 		public IList<IDbObject> SelectedDbObjects { get; set; }
 
+		/// <summary>The registered item actions and separators, by order.</summary>
+		public IList<StandInItemAction> ItemActions
+		{
+			get { return _actions.OrderBy(a => a.Order).ToList(); }
+		}
+
 		public void RegisterSeparatorAction(AssetTypeSet types, int order, ItemActionOptions options)
 		{
 			_actions.Add(new StandInItemAction { Order = order });
@@ -153,7 +165,12 @@ namespace Braveren.AppFramework.StandIn
 
 		public void RegisterItemAction(AssetTypeSet types, string id, string label, ItemActionCallback callback, int order, ItemActionOptions options)
 		{
-			_actions.Add(new StandInItemAction { Callback = callback, Order = order });
+			_actions.Add(new StandInItemAction { Id = id, Label = label, Callback = callback, Order = order });
+		}
+
+		public void RegisterItemAction(AssetTypeSet types, string id, string label, CreateItemActionsCallback callback, int order, ItemActionOptions options)
+		{
+			_actions.Add(new StandInItemAction { Id = id, Label = label, Callback = callback, Order = order });
 		}
 
 		public void UnregisterSeparatorAction(int order)

@@ -81,6 +81,8 @@ namespace Braveren.NGStudio.Api
 
 		void RegisterItemAction(AssetTypeSet types, string id, string label, ItemActionCallback callback, int order, ItemActionOptions options);
 
+		void RegisterItemAction(AssetTypeSet types, string id, string label, CreateItemActionsCallback callback, int order, ItemActionOptions options);
+
 		void UnregisterSeparatorAction(int order);
 
 		void UnregisterItemAction(ItemActionCallback callback);
