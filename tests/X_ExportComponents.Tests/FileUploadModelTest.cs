@@ -72,6 +72,28 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		}
 
 		[Fact]
+		public void ACancelledUploadLeavesNoPartialFileInTheCloud()
+		{
+			string name = Guid.NewGuid().ToString("N") + ".mp4", copy = Path.Combine(StandInCloudConnector.CloudFolder("Dropbox"), name);
+
+			IFileUploadModel model = Open("Dropbox", FileRecord(name, 1L << 30));
+			Assert.True(model.InitUpload());
+			try
+			{
+				for (int i = 0; i < 5000 && !File.Exists(copy); i++)
+					Thread.Sleep(1);
+				Assert.True(model.EndUpload());
+				for (int i = 0; i < 100 && File.Exists(copy); i++)
+					Thread.Sleep(50);
+				Assert.False(File.Exists(copy));
+			}
+			finally
+			{
+				File.Delete(copy);
+			}
+		}
+
+		[Fact]
 		public void AnUploadThatCannotStartSaysWhy()
 		{
 			DbFileRecord file = FileRecord("a.mp4", 10);

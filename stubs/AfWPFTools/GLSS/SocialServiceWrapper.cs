@@ -58,17 +58,29 @@ namespace GLSS
 
 		/// <summary>
 		/// Copies the file on a background thread into the folder <paramref name="parentId"/> when it exists, else into
-		/// %TEMP%\NGStudio-StandIn\Cloud\Service&lt;index&gt;, reporting the percentage of bytes copied.
+		/// %TEMP%\NGStudio-StandIn\Cloud\Service&lt;index&gt;, reporting the percentage of bytes copied. The copy is named after
+		/// the title (made safe for a file name and unique in the folder, the file's extension kept); a text file of the same
+		/// name beside it holds the description, privacy and tags.
 		/// </summary>
 		public void uploadVideo(string file, string title, string description, string privacy, string tag, string parentId)
 		{
 			_cancelled = false;
 			string folder = !string.IsNullOrEmpty(parentId) && Directory.Exists(parentId) ? parentId
 				: Braveren.AppFramework.StandIn.StandInCloudConnector.CloudFolder("Service" + _serviceIndex);
-			new Thread(() => Upload(file, Path.Combine(folder, Path.GetFileName(file)))) { IsBackground = true }.Start();
+			string name = title ?? string.Empty, extension = Path.GetExtension(file);
+			foreach (char invalid in Path.GetInvalidFileNameChars())
+				name = name.Replace(invalid, '_');
+			name = name.Trim().TrimEnd('.');
+			if (name.Length == 0)
+				name = Path.GetFileNameWithoutExtension(file);
+			string stem = name;
+			for (int n = 2; File.Exists(Path.Combine(folder, stem + extension)) || File.Exists(Path.Combine(folder, stem + ".txt")); n++)
+				stem = name + " (" + n + ")";
+			string details = "Description: " + description + Environment.NewLine + "Privacy: " + privacy + Environment.NewLine + "Tags: " + tag + Environment.NewLine;
+			new Thread(() => Upload(file, Path.Combine(folder, stem + extension), Path.Combine(folder, stem + ".txt"), details)) { IsBackground = true }.Start();
 		}
 
-		private void Upload(string file, string target)
+		private void Upload(string file, string target, string text, string details)
 		{
 			Report(USSUploadState.INIT_UPLOAD, 0);
 			try
@@ -95,6 +107,7 @@ namespace GLSS
 					Report(USSUploadState.CANCELLED, 0);
 					return;
 				}
+				File.WriteAllText(text, details);
 				_watchUrl = new Uri(target).AbsoluteUri;
 				Report(USSUploadState.FINISH, 100);
 			}

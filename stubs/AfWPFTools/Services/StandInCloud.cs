@@ -214,7 +214,7 @@ namespace Braveren.AppFramework.StandIn
 			}
 		}
 
-		/// <summary>Stops a running transfer.</summary>
+		/// <summary>Stops a running transfer; the file being copied is removed.</summary>
 		public bool Deactivate()
 		{
 			_cancel = true;
@@ -244,9 +244,9 @@ namespace Braveren.AppFramework.StandIn
 				{
 					lock (_lock)
 						_index = (uint)i;
-					string file = _items.Items[i].FileName;
+					string file = _items.Items[i].FileName, target = Path.Combine(_folder, Path.GetFileName(file));
 					using (FileStream input = File.OpenRead(file))
-					using (FileStream output = File.Create(Path.Combine(_folder, Path.GetFileName(file))))
+					using (FileStream output = File.Create(target))
 					{
 						int read;
 						while (!_cancel && (read = input.Read(buffer, 0, buffer.Length)) > 0)
@@ -256,7 +256,9 @@ namespace Braveren.AppFramework.StandIn
 								_done += (ulong)read;
 						}
 					}
-					if (!_cancel)
+					if (_cancel)
+						File.Delete(target); // the partial copy
+					else
 					{
 						lock (_lock)
 							_count = (uint)(i + 1);
