@@ -364,6 +364,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
                 OnPropertyChanged("SelectedTargetSizeType");
             }
 
+            IExportDeviceWriter writer = _selectedExportDeviceWriter;
+            if (writer != null && ReadParameter<int>(GetParameterSet(), ExportParameterIds.DeviceId) != (int)writer.GetId())
+            {
+                // The writer was selected before the document came: send it, after this update
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => ExecuteInterpolation(ExportParameterIds.DeviceId, (int)writer.GetId())));
+            }
+
             Recalculate();
         }
 

@@ -1,3 +1,7 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Braveren.AppFramework.StandIn;
 using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
 using Braveren.NGStudio.EditorComponents.Export.Tools;
 using Braveren.PinnacleServices;
@@ -46,10 +50,43 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		}
 
 		[Fact]
+		public void BurnDiscRendersTheVideoTsFolderAndWritesItToTheSelectedWritersDisc()
+		{
+			TestExportRoot root = Open(60);
+			root.ExportDVDModel.SelectDiscname("Holiday");
+			bool modified = false;
+			// as ExportView's Burn disc does before it starts the export
+			root.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction(ExportParameterIds.BurnFlag, 1),
+				ExportUtils.GetInterpolationAction(301, root.ExportDVDModel.DiscName) }, false, ref modified);
+			ExportStateManager manager = new ExportStateManager();
+			manager.Initialization();
+			string folder = Path.Combine(TempFolder, "Movie - Holiday"), disc = Path.Combine(StandInDiscWriter.DiscRoot, "Holiday");
+			manager.ExportStarted += (s, e) => manager.OutputFilePath = folder;
+			try
+			{
+				manager.Start();
+				for (int i = 0; i < 1000 && manager.State != ExportState.Stopped; i++)
+					Thread.Sleep(10);
+
+				Assert.True(manager.IsExportSucceed);
+				string[] names = { "VIDEO_TS.BUP", "VIDEO_TS.IFO", "VTS_01_1.VOB" };
+				Assert.Equal(names, Directory.GetFiles(Path.Combine(folder, "VIDEO_TS")).Select(Path.GetFileName).OrderBy(n => n));
+				Assert.Equal(names, Directory.GetFiles(Path.Combine(disc, "VIDEO_TS")).Select(Path.GetFileName).OrderBy(n => n));
+			}
+			finally
+			{
+				manager.DeInitialization();
+				if (Directory.Exists(disc))
+					Directory.Delete(disc, true);
+			}
+		}
+
+		[Fact]
 		public void TheDocumentsDiscSizeIsKeptAndNullPushesAreIgnored()
 		{
 			TestExportRoot root = new TestExportRoot(60);
 			root.Collection.SetValue(ExportParameterIds.TargetSize, new TypedParameterValue<int>(ParameterType.Integer, 25000));
+			root.InitializeDocument(null);
 			root.Initialize(null);
 			TestExportRoot.Pump();
 			IExportDVDModel dvd = root.ExportDVDModel;

@@ -13,12 +13,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 {
 	/// <summary>
 	/// Root of the format and disc models as ExportModel joins them (ExportModel needs Windows): a movie's export collection
-	/// document, its commands through a command sequence, ExportDocumentChanged queued after each change.
+	/// document, its commands through a command sequence, ExportDocumentChanged queued after each change. As in ExportModel,
+	/// the collection is there from InitializeDocument on (commands before it are dropped).
 	/// </summary>
 	internal class TestExportRoot : Model, IExportModel
 	{
 		private readonly StandInDocument _document;
 		private readonly ICommandSequence _sequence;
+		private bool _documentInitialized;
 
 		public TestExportRoot(int seconds)
 		{
@@ -32,12 +34,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 			AddNestedModel(ExportDVDModel = new ExportDVD.ExportDVDModel());
 		}
 
-		/// <summary>An initialized root with the DVD export type chosen (the format model then selects its default format).</summary>
+		/// <summary>An initialized root, then its document, with the DVD export type chosen (the format model then selects its default format), as ExportTool.Open does.</summary>
 		public static TestExportRoot Create(int seconds)
 		{
 			PublicInterface.Publish<IExportSettingsManager>(new ExportSettingsStorage.ExportSettingsManager());
 			TestExportRoot root = new TestExportRoot(seconds);
 			root.Initialize(new MVCInfo());
+			root.InitializeDocument(null);
 			root.ExportTypeSelectorModel.TargetType = ExporterDefines.DvdTargetGuid;
 			Pump();
 			return root;
@@ -45,7 +48,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 
 		public StandInExportCollection Collection => (StandInExportCollection)_document.RootObject;
 
-		public IExportCollection ExportCollection => Collection;
+		public IExportCollection ExportCollection => _documentInitialized ? Collection : null;
 		public IExportFormatModel ExportFormatModel { get; }
 		public IExportDVDModel ExportDVDModel { get; }
 		public ExportTypeSelector.IExportTypeSelectorModel ExportTypeSelectorModel { get; }
@@ -61,6 +64,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 
 		private void Execute<T>(Action<T> set) where T : class, IExportCollectionCommand
 		{
+			if (ExportCollection == null)
+				return;
 			T command = PublicInterface.Get<ICommandRegistry>().CreateCommand<T>();
 			command.SetExportCollection(Collection.ObjectId);
 			set(command);
@@ -77,8 +82,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 				Execute<IExportInterpolationCommand>(c => c.SetActions(actions));
 		}
 
+		/// <summary>Hands the export collection to the models and the renderer (the source is the movie given to the constructor).</summary>
+		public void InitializeDocument(IDocument source)
+		{
+			_documentInitialized = true;
+			PublicInterface.Get<ITransformerService>().SetDocument(_document.DocumentId);
+		}
+
 		// not read by the models
-		public void InitializeDocument(IDocument source) { }
 		public void ExecuteApplyParameterSetCommand(string parameterSet) { }
 		public void ExecuteSelectMarkInOutCommand(MTime markIn, MTime markOut) { }
 		public void OpenExplorer() { }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -106,7 +107,8 @@ namespace Braveren.AppFramework.StandIn
 	/// <summary>
 	/// Renders the export collection set by SetDocument into the output file on a background thread: the file's size is the
 	/// estimated size capped at 256 KB, written in 64 chunks with Update after each. A DVD to burn (303 = 1) gets the folder
-	/// path: the file goes to &lt;folder&gt;\VIDEO_TS\VTS_01_1.VOB. Web exports query the login before and
+	/// path: the file goes to &lt;folder&gt;\VIDEO_TS\VTS_01_1.VOB beside VIDEO_TS.IFO and .BUP, and the folder is then written
+	/// by the writer whose id is 302 as the disc named 301, finishing when the writer ends. Web exports query the login before and
 	/// hand the file to the UI's upload after rendering, finishing when the upload reports Finished or Cancelled.
 	/// </summary>
 	public class StandInTransformerService : ITransformerService, IExportManagerState
@@ -184,10 +186,11 @@ namespace Braveren.AppFramework.StandIn
 			if (collection == null || string.IsNullOrEmpty(outputFilePath) || (_worker != null && _worker.IsAlive))
 				return false;
 			bool web = TargetType == ExporterDefines.WebTargetGuid;
-			if (TargetType == ExporterDefines.DvdTargetGuid && collection.GetValue(303, 0) == 1)
-				outputFilePath = Path.Combine(Path.Combine(outputFilePath, "VIDEO_TS"), "VTS_01_1.VOB");
+			string discFolder = TargetType == ExporterDefines.DvdTargetGuid && collection.GetValue(303, 0) == 1 ? outputFilePath : null;
+			if (discFolder != null)
+				outputFilePath = Path.Combine(Path.Combine(discFolder, "VIDEO_TS"), "VTS_01_1.VOB");
 			_cancel = false;
-			_worker = new Thread(() => Run(collection, outputFilePath, web)) { IsBackground = true, Name = "Stand-in transformer" };
+			_worker = new Thread(() => Run(collection, outputFilePath, web, discFolder)) { IsBackground = true, Name = "Stand-in transformer" };
 			_worker.Start();
 			return true;
 		}
@@ -204,7 +207,7 @@ namespace Braveren.AppFramework.StandIn
 		public event EventHandler<QueryBitmapBufferEventArgs> QueryBitmapBuffer;
 #pragma warning restore 67
 
-		private void Run(StandInExportCollection collection, string path, bool web)
+		private void Run(StandInExportCollection collection, string path, bool web, string discFolder)
 		{
 			bool succeeded = false;
 			try
@@ -212,7 +215,8 @@ namespace Braveren.AppFramework.StandIn
 				QueryLoginEventArgs query = new QueryLoginEventArgs();
 				if (web)
 					Raise(QueryLogin, query);
-				succeeded = !query.UserCancelled && Render(collection, path) && (!web || QueryLogin == null || Upload(path));
+				succeeded = !query.UserCancelled && Render(collection, path) && (!web || QueryLogin == null || Upload(path))
+					&& (discFolder == null || Burn(collection, discFolder));
 			}
 			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
 			{
@@ -257,6 +261,51 @@ namespace Braveren.AppFramework.StandIn
 			if (written < total)
 				File.Delete(path);
 			return written == total;
+		}
+
+		/// <summary>Completes the VIDEO_TS folder and writes the disc folder with the chosen writer; its progress is reported as the render's.</summary>
+		private bool Burn(StandInExportCollection collection, string discFolder)
+		{
+			string videoTs = Path.Combine(discFolder, "VIDEO_TS");
+			byte[] info = Encoding.UTF8.GetBytes("NGStudio stand-in DVD video manager\r\n");
+			File.WriteAllBytes(Path.Combine(videoTs, "VIDEO_TS.IFO"), info);
+			File.WriteAllBytes(Path.Combine(videoTs, "VIDEO_TS.BUP"), info);
+			IExportModuleManager modules = PublicInterface.Get<IExportModuleManager>();
+			IExportDeviceAccess access = modules != null ? modules.GetDeviceAccess() : null;
+			using (access as IDisposable)
+			{
+				IExportDeviceWriter writer = access != null ? access.DeviceWriters.FirstOrDefault(w => w.GetId() == collection.GetValue(302, 0)) : null;
+				if (writer == null)
+					return false;
+				bool succeeded = false;
+				ManualResetEvent ended = new ManualResetEvent(false);
+				EventHandler<UpdateEventArgs> update = (sender, e) =>
+				{
+					Raise(Update, e);
+					e.CancelTransform |= _cancel;
+				};
+				EventHandler<DisplayErrorEventArgs> error = (sender, e) => Raise(DisplayError, e);
+				EventHandler<ExportEndedEventArgs> end = (sender, e) =>
+				{
+					succeeded = e.Succeed;
+					ended.Set();
+				};
+				writer.Update += update;
+				writer.DisplayError += error;
+				writer.ExportEnded += end;
+				try
+				{
+					if (writer.WriteFolder(discFolder, collection.GetValue(301, string.Empty), false))
+						ended.WaitOne();
+				}
+				finally
+				{
+					writer.Update -= update;
+					writer.DisplayError -= error;
+					writer.ExportEnded -= end;
+				}
+				return succeeded;
+			}
 		}
 
 		/// <summary>A 64x36 preview frame: the rendered part bright, the rest dark.</summary>
