@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Braveren.AppFramework.StandIn;
 using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
 using Braveren.NGStudio.EditorComponents.Export.Tools;
@@ -65,8 +64,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 			try
 			{
 				manager.Start();
-				for (int i = 0; i < 1000 && manager.State != ExportState.Stopped; i++)
-					Thread.Sleep(10);
+				WaitUntil(() => manager.State == ExportState.Stopped);
 
 				Assert.True(manager.IsExportSucceed);
 				string[] names = { "VIDEO_TS.BUP", "VIDEO_TS.IFO", "VTS_01_1.VOB" };

@@ -57,14 +57,6 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 			_manager.ExportStarted += (s, e) => _manager.OutputFilePath = _output;
 		}
 
-		private static void WaitUntil(Func<bool> condition)
-		{
-			DateTime end = DateTime.UtcNow.AddSeconds(10);
-			while (!condition() && DateTime.UtcNow < end)
-				Thread.Sleep(5);
-			Assert.True(condition(), "timed out");
-		}
-
 		[Fact]
 		public void ExportRendersTheFileAndEndsStoppedWithSuccess()
 		{

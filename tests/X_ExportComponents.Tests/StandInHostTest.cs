@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Braveren.AppFramework;
 using Braveren.AppFramework.StandIn;
 using Xunit;
@@ -28,6 +29,15 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 
 		/// <summary>What the user answers to a message.</summary>
 		protected ErrorModalResponse AnswerToMessages = ErrorModalResponse.OK;
+
+		/// <summary>Waits up to 10 s for the condition; fails when it is still false.</summary>
+		protected static void WaitUntil(Func<bool> condition)
+		{
+			DateTime end = DateTime.UtcNow.AddSeconds(10);
+			while (!condition() && DateTime.UtcNow < end)
+				Thread.Sleep(5);
+			Assert.True(condition(), "timed out");
+		}
 
 		public virtual void Dispose()
 		{
