@@ -397,6 +397,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
       if (_exportDocument != null) {
         _exportDocument.Changed -= OnExportDocumentChanged;
         _exportDocument = null;
+        _exportCollection = null;
       }
 
       var exportDocumentId = _documentManager.NewExportCollectionDocument(source.DocumentId, null);

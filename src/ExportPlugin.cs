@@ -230,7 +230,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             {
                 if (this.IsExportableObject(o))
                 {
-                    bool bDirtyFlag = _CurrentEditor.Dirty;
+                    bool bDirtyFlag = _CurrentEditor != null && _CurrentEditor.Dirty;
 
                     if (o is IList<IDbObject>)
                     {

@@ -220,7 +220,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 if (_textBoxFormatAssignment != value)
                 {
                     _textBoxFormatAssignment = value;
-                    OnPropertyChanged("TextBoxFormatPrivacyAssignment");
+                    OnPropertyChanged("TextBoxFormatAssignment");
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 if (_textBox3DFormatAssignment != value)
                 {
                     _textBox3DFormatAssignment = value;
-                    OnPropertyChanged("TextBoxFormatPrivacyAssignment");
+                    OnPropertyChanged("TextBox3DFormatAssignment");
                 }
             }
         }
@@ -1110,8 +1110,8 @@ namespace Braveren.NGStudio.EditorComponents.Export
                     progressInfo.UpdateProgress((int)UploadState.Processing3D, (int)progress, "");
                     break;
                 case GLSS.USSUploadState.CANCELLED:
-                    break;
                 case GLSS.USSUploadState.ERROR:
+                    progressInfo.UpdateProgress((int)UploadState.Cancelled, (int)progress, "");
                     break;
                 default:
                     break;

@@ -1,3 +1,4 @@
+using Braveren.AppFramework;
 using Braveren.NGStudio.EditorComponents.Export.Controls;
 using Braveren.NGStudio.EditorComponents.Export.ExportDVD;
 using Braveren.NGStudio.EditorComponents.Export.Tools;
@@ -211,6 +212,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 {
                     Exception inner = e.InnerException;
                 }
+                ExportUtils.DisplayError(Window.GetWindow(this), "Export", e.Message, ErrorHandlerConstants.MB_ICONERROR);
             }
             if (selEntry == null)
             {

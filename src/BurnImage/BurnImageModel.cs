@@ -359,7 +359,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                 {
                     if (BurnImageType == BurnImageType.VideoTs || BurnImageType == BurnImageType.Iso)
                     {
-                        ActiveSourceList.Clear();
+                        RemoveAll();
                     }
 
                     if (!ActiveSourceList.Contains(item))

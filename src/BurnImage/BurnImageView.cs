@@ -436,6 +436,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                     {
                         e.PathsReturn = new List<String>(ofd.FileNames);
                     }
+                    ofd.Dispose();
                     break;
                 case BurnImageType.VideoTs:
                     FolderBrowserDialog fbd = new FolderBrowserDialog();
@@ -445,6 +446,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                     {
                         e.PathsReturn = new List<String>() { fbd.SelectedPath };
                     }
+                    fbd.Dispose();
                     break;
                 case BurnImageType.Iso:
                     OpenFileDialog iso = new OpenFileDialog();
@@ -456,6 +458,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
                     {
                         e.PathsReturn = new List<String>() { iso.FileName };
                     }
+                    iso.Dispose();
                     break;
                 default:
                     e.PathsReturn = null;

@@ -179,6 +179,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
 		public void Dispose()
 		{
 			ExportDebug.Write(ExportDebugLevel.Trace, "Mock: disosing");
+			if(this._timer != null)
+			{
+				this._timer.Stop();
+				this._timer.Dispose();
+				this._timer = null;
+			}
 		}
 
 		#endregion

@@ -20,7 +20,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
         private enum HRESULT { S_OK = 0 }
 
         private Braveren.PinnacleServices.IDeviceManagerControl _deviceManagerControl = null;
-        private bool _quit = false;
+        private volatile bool _quit = false;
 
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         private static extern int SHGetDriveMedia(string drive, [MarshalAs(UnmanagedType.U4)] out uint mediaContent);
@@ -48,14 +48,17 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
 
         public void Shutdown()
         {
-            _quit = true;
-
-            if (_deviceManagerControl != null)
+            lock (this)
             {
-                _deviceManagerControl.Dispose();
-            }
+                _quit = true;
 
-            _deviceManagerControl = null;
+                if (_deviceManagerControl != null)
+                {
+                    _deviceManagerControl.Dispose();
+                }
+
+                _deviceManagerControl = null;
+            }
         }
 
         private bool FilterDrive(string driveLetter)
@@ -86,11 +89,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
                     string escapedDriveID = cdDriveID.Replace("\\", "\\\\").Replace("'", "\\'");
 
                     string wmiQueryString = "select * from Win32_CDROMDrive where Id = '" + escapedDriveID + "'";
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiQueryString);
-
-                    foreach (ManagementObject mo in searcher.Get())
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiQueryString))
+                    using (ManagementObjectCollection results = searcher.Get())
                     {
-                        return bool.Parse(mo["MediaLoaded"].ToString());
+                        foreach (ManagementObject mo in results)
+                        {
+                            return bool.Parse(mo["MediaLoaded"].ToString());
+                        }
                     }
 
                     return false;
@@ -131,7 +136,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
                     if (!detectedDrives.Contains(mediaDrive))
                     {
                         _detectedDrives.Add(mediaDrive, IsDriveReady(mediaDrive));
-                        _deviceManagerControl.NotifyDeviceChanged(NotifyReason.NOTIFY_ADD, mediaDrive);
+                        _deviceManagerControl?.NotifyDeviceChanged(NotifyReason.NOTIFY_ADD, mediaDrive);
                         ExportDebug.Write(ExportDebugUser.ExportDeviceManagerCtrl, ExportDebugLevel.Trace, string.Format("Add device:{0}", mediaDrive));
                     }
                 }
@@ -142,7 +147,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
                     if (!currentDrives.Contains(mediaDrive))
                     {
                         _detectedDrives.Remove(mediaDrive);
-                        _deviceManagerControl.NotifyDeviceChanged(NotifyReason.NOTIFY_DELETE, mediaDrive);
+                        _deviceManagerControl?.NotifyDeviceChanged(NotifyReason.NOTIFY_DELETE, mediaDrive);
                         ExportDebug.Write(ExportDebugUser.ExportDeviceManagerCtrl, ExportDebugLevel.Trace, string.Format("Remove device:{0}", mediaDrive));
                     }
                 }
@@ -166,12 +171,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
                             _detectedDrives[drive] = currentDrives[drive];
                             if (currentDrives[drive])
                             {
-                                _deviceManagerControl.NotifyMediaChanged(NotifyReason.NOTIFY_ADD, drive);
+                                _deviceManagerControl?.NotifyMediaChanged(NotifyReason.NOTIFY_ADD, drive);
                                 ExportDebug.Write(ExportDebugUser.ExportDeviceManagerCtrl, ExportDebugLevel.Trace, string.Format("Mount media:{0}", drive));
                             }
                             else
                             {
-                                _deviceManagerControl.NotifyMediaChanged(NotifyReason.NOTIFY_DELETE, drive);
+                                _deviceManagerControl?.NotifyMediaChanged(NotifyReason.NOTIFY_DELETE, drive);
                                 ExportDebug.Write(ExportDebugUser.ExportDeviceManagerCtrl, ExportDebugLevel.Trace, string.Format("Unmount media:{0}", drive));
                             }
                         }

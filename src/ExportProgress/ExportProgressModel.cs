@@ -122,7 +122,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportProgress
         }
 
 
-        private void ReplaceFile(string sourcePath, string destinationPath)
+        private bool ReplaceFile(string sourcePath, string destinationPath)
         {
             if (File.Exists(destinationPath))
             {
@@ -137,9 +137,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportProgress
             {
                 File.Move(sourcePath, destinationPath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                OnTransformerServiceDisplayError(this, new DisplayErrorEventArgs(ex.Message, ErrorHandlerConstants.MB_ICONERROR));
+                return false;
             }
+            return true;
         }
 
         private void OnTransformerServiceTransformationFinished(object sender,
@@ -181,9 +184,9 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportProgress
 
                 // For standard exporters - move the temporary file to the final target.
                 //
-                if (!isSpecialExporter)
+                if (!isSpecialExporter && !ReplaceFile(_exportModel.ControlPanelModel.TempFilePath, finalTargetFileName))
                 {
-                    ReplaceFile(_exportModel.ControlPanelModel.TempFilePath, finalTargetFileName);
+                    e = new TransformationFinishedEventArgs(false);
                 }
             }
             else

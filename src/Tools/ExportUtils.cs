@@ -58,6 +58,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
                 {
                     return true;
                 }
+                catch( UnauthorizedAccessException )
+                {
+                    return true;
+                }
                 finally
                 {
                     if( stream != null )
@@ -242,7 +246,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
             interpolationAction.ParameterID = parameterId;
             var parameterType = ParameterType.Integer;
             Type valueType = newValue.GetType();
-            if( valueType == typeof(int) )
+            if( valueType == typeof(double) )
             {
                 parameterType = ParameterType.Double;
             }

@@ -26,12 +26,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
             if (rkWmpCommand == null)
                 return; // WMP player isn't installed
 
-            string wmpAppPath = rkWmpCommand.GetValue(string.Empty).ToString();
+            string wmpAppPath = rkWmpCommand.GetValue(string.Empty, String.Empty).ToString();
+            rkWmpCommand.Close();
             // Open WMP player
             if (!String.IsNullOrEmpty(wmpAppPath) && CanWMPPlaying(filePath))
             {
                 wmpAppPath = wmpAppPath.Substring(
-                    0, wmpAppPath.LastIndexOf(WMP_FILE_NAME) + WMP_FILE_NAME.Length + 1);
+                    0, wmpAppPath.LastIndexOf(WMP_FILE_NAME, StringComparison.OrdinalIgnoreCase) + WMP_FILE_NAME.Length).TrimStart('"');
                 var startInfo = new ProcessStartInfo(wmpAppPath, String.Format("\"{0}\"", filePath))
                 {
                     UseShellExecute = false
@@ -54,6 +55,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
             }
             string runCommand = rkQuickTime.GetValue(string.Empty,
                 String.Empty).ToString();
+            rkQuickTime.Close();
 
             // Remove first parameter
             runCommand =
@@ -74,8 +76,9 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
         /// </summary>
         public static bool CanQuickTimePlaying(string filePath)
         {
-            return Registry.ClassesRoot.OpenSubKey(
-                String.Format(QT_COMMAND_KEY, Path.GetExtension(filePath))) != null;
+            using (RegistryKey rkQuickTime = Registry.ClassesRoot.OpenSubKey(
+                String.Format(QT_COMMAND_KEY, Path.GetExtension(filePath))))
+                return rkQuickTime != null;
         }
 
         /// <summary>
@@ -83,21 +86,24 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
         /// </summary>
         public static bool CanWMPPlaying(string filePath)
         {
-            RegistryKey rkWmpTypes = Registry.ClassesRoot.OpenSubKey(WMP_TYPES_KEY);
-            if (rkWmpTypes == null)
-                return false;
-            
-            if (filePath.ToLower().EndsWith(".3gp"))
+            using (RegistryKey rkWmpTypes = Registry.ClassesRoot.OpenSubKey(WMP_TYPES_KEY))
             {
-                return false;
-            }
+                if (rkWmpTypes == null)
+                    return false;
 
-            return rkWmpTypes.GetValue(Path.GetExtension(filePath)) != null;
+                if (filePath.ToLower().EndsWith(".3gp"))
+                {
+                    return false;
+                }
+
+                return rkWmpTypes.GetValue(Path.GetExtension(filePath)) != null;
+            }
         }
 
         public static bool CheckQuickTimePlayer()
         {
-            return Registry.ClassesRoot.OpenSubKey("QuickTime.mpg") != null;
+            using (RegistryKey rkQuickTime = Registry.ClassesRoot.OpenSubKey("QuickTime.mpg"))
+                return rkQuickTime != null;
         }
     }
 }

@@ -89,9 +89,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 
 			model.BurnImageType = BurnImageType.Iso;
 			Add(model, a);
+			ISourceItem replaced = model.ActiveSourceList[0];
 			Add(model, b);
 			Assert.Equal(b, Assert.Single(model.ActiveSourceList).FullPath);
 			Assert.Equal(20, model.ActiveSourceListSize);
+			int selectionChanges = 0;
+			model.SelectionChanged += (sender, e) => selectionChanges++;
+			replaced.IsSelected = true;
+			Assert.Equal(0, selectionChanges);
 
 			model.BurnImageType = BurnImageType.DataDisk;
 			Assert.Equal(data, Assert.Single(model.ActiveSourceList).FullPath);

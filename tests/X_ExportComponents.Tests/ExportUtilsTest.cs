@@ -33,6 +33,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		}
 
 		[Fact]
+		public void InterpolationActionsCarryTheTypeOfTheirValue()
+		{
+			Assert.Equal(ParameterType.Integer, ((TypedParameterValue<int>)ExportUtils.GetInterpolationAction(303, 1).key.Point.Value).Type);
+			Assert.Equal(ParameterType.Double, ((TypedParameterValue<double>)ExportUtils.GetInterpolationAction(303, 2.5).key.Point.Value).Type);
+			Assert.Equal(ParameterType.String, ((TypedParameterValue<string>)ExportUtils.GetInterpolationAction(301, "Disc").key.Point.Value).Type);
+		}
+
+		[Fact]
 		public void TimeDescriptionUsesSecondsMinutesOrHours()
 		{
 			Assert.Equal("45 sec", ExportUtils.GetTimeDescription(45));

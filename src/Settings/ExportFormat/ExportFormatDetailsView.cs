@@ -198,7 +198,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             if (Detail != null && Detail.Details.Count > 0)
             {
                 VideoPresetDetails = Detail.Details[0];
-                AudioPresetDetails = Detail.Details[1];
+                AudioPresetDetails = Detail.Details.Count > 1 ? Detail.Details[1] : String.Empty;
                 PresetDescription = Detail.Caption;
             }
             VideoPresetDetailsVisible = !String.IsNullOrEmpty(VideoPresetDetails) && !ExportFormatModel.IsCloudExport;

@@ -211,7 +211,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
                         if (_selectedS3DTypeDispatcherOperation == null ||
                             _selectedS3DTypeDispatcherOperation.Status == DispatcherOperationStatus.Completed)
                         {
-                            _selectedS3DTypeDispatcherOperation = _userControl.Dispatcher.BeginInvoke((Action)(() => this.ExportFormatModel.SetS3DType(newS3DType)));
+                            _selectedS3DTypeDispatcherOperation = _userControl.Dispatcher.BeginInvoke((Action)(() => { if (_selectedS3DType != null) this.ExportFormatModel.SetS3DType(_selectedS3DType.Type); }));
                         }
                     }
                 }

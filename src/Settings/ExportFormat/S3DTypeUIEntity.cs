@@ -100,6 +100,15 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             return base.Equals(obj);
         }
 
+        /// <summary>
+        /// Serves as a hash function matching Equals.
+        /// </summary>
+        /// <returns>hash code of the name, ignoring case</returns>
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.ToString());
+        }
+
         #endregion
     }
 }

@@ -177,6 +177,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
                 e.SelectedFolder = dialog.SelectedPath;
                 e.Success = true;
             }
+            dialog.Dispose();
         }
 
         private void OnQuarySaveDialog(object sender, SaveDialogEventArgs e)

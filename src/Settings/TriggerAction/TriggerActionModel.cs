@@ -269,17 +269,17 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
 				    OpenResultFolder();
 				}
 
-				// Trigger shutdown PC after transformation operation is finished
-				if (EnableShutdownPC == true)
-				{
-                    ShutdownPC();
-				}
-
                 // Trigger add object into database
                 if (EnableAddObjectIntoDatabase == true && EnabledStateAddObjectIntoDatabase)
                 {
                     AddObjectIntoDatabase();
                 }
+
+				// Trigger shutdown PC after transformation operation is finished
+				if (EnableShutdownPC == true)
+				{
+                    ShutdownPC();
+				}
 			}
 		}
 

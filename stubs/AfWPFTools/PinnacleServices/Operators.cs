@@ -85,8 +85,11 @@ namespace Braveren.PinnacleServices
 	{
 		public TypedParameterValue(ParameterType type, T value)
 		{
+			Type = type;
 			Value = value;
 		}
+
+		public ParameterType Type { get; private set; }
 
 		public T Value { get; private set; }
 
