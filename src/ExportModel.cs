@@ -344,7 +344,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
     /// <summary>
     /// Flash Video operator id
     /// </summary>
-    private static Guid _FlahVideoGuid = new Guid("7a9fa982-d489-4e2d-9e61-1ca7ccffe5f6");
+    private static Guid _FlashVideoGuid = new Guid("7a9fa982-d489-4e2d-9e61-1ca7ccffe5f6");
 
     /// <summary>
     /// Parameter _id of Database export
@@ -359,7 +359,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
     public static bool judgeSmartFlag = false;
 
     private static int mVideoWidth = 1280;
-    private static int mVideoHeigth = 720;
+    private static int mVideoHeight = 720;
     private static int mVideoType = 5;
     private static int mVideoBitRate = 6000000;
     private static double mVideoFps = 29.97;
@@ -772,7 +772,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
         if (model != null)
         {
           Guid stabilizerOperator = _transformerService.CurrentTransformer.Operator;
-          model.EnabledStateAddObjectIntoDatabase = (stabilizerOperator != _RealMediaGuid) && (stabilizerOperator != _FlahVideoGuid);
+          model.EnabledStateAddObjectIntoDatabase = (stabilizerOperator != _RealMediaGuid) && (stabilizerOperator != _FlashVideoGuid);
         }
       }
     }
@@ -947,7 +947,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
               }
               XmlElement videoParameterEle2 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='1']");
               if (videoParameterEle2 != null) {
-                videoParameterEle2.SetAttribute("value", mVideoHeigth.ToString());
+                videoParameterEle2.SetAttribute("value", mVideoHeight.ToString());
               }
               XmlElement videoParameterEle5 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='5']");
               if (videoParameterEle5 != null) {

@@ -28,7 +28,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
     {
         #region Private Members
 
-        private const int AUTO_VIDEO_PRESE_ID = 501;
+        private const int AUTO_VIDEO_PRESET_ID = 501;
         private const int MinimalExportDuration = 1; // In seconds
         private const int TitleNameID = 500;
 
@@ -365,13 +365,13 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 else if (_exportStateManager.State == ExportState.Running)
                 {
                     var message = _exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid ? LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Upload/CancelUploadMessage") : LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/CancelExportMessage");
-                    var responce = ErrorModalResponse.No;
+                    var response = ErrorModalResponse.No;
                     if (_isExporting)
                     {
-                        responce = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", message, LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
+                        response = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", message, LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
                     }
 
-                    if (responce != ErrorModalResponse.Cancel)
+                    if (response != ErrorModalResponse.Cancel)
                     {
                         shutdownCloudService();
                         _exportStateManager.Stop();
@@ -483,7 +483,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                         }
                         else if (dlg.AdjustSettingsAuto)
                         {
-                            ExportModel.ExportFormatModel.SetPreset(AUTO_VIDEO_PRESE_ID); //default (auto) preset id
+                            ExportModel.ExportFormatModel.SetPreset(AUTO_VIDEO_PRESET_ID); //default (auto) preset id
                         }
                         else if (dlg.AdjustSettingsManually)
                         {                          
@@ -714,12 +714,12 @@ namespace Braveren.NGStudio.EditorComponents.Export
             {
                 if (_exportStateManager.State == ExportState.Running)
                 {
-                    var responce = ErrorModalResponse.No;
+                    var response = ErrorModalResponse.No;
                     if (_isExporting)
                     {
-                        responce = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/CancelExportMessage"), LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
+                        response = _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/CancelExportMessage"), LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/Warning"), ErrorModalOptions.OkCancel, ErrorModalResponse.Cancel);
                     }
-                    if (responce != ErrorModalResponse.Cancel)
+                    if (response != ErrorModalResponse.Cancel)
                     {
                         shutdownCloudService();
                         _exportStateManager.Stop();
@@ -1126,7 +1126,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
         }
 
-        public void LoginOut()
+        public void Logout()
         {
             service.logout();
             shutdownCloudService();

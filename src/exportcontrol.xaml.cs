@@ -169,10 +169,10 @@ namespace Braveren.NGStudio.EditorComponents.Export
             }
         }
 
-        void loginOut_click(object sender, RoutedEventArgs e)
+        void logout_click(object sender, RoutedEventArgs e)
         {
             ExportView exportview = this.DataContext as ExportView;
-            exportview.LoginOut();
+            exportview.Logout();
         }
 
         void FolderPicker(object sender, RoutedEventArgs e)

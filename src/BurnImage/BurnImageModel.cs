@@ -349,9 +349,9 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
 
         public void OpenSource()
         {
-            List<string> pathes = OnPathRequest(BurnImageType);
+            List<string> paths = OnPathRequest(BurnImageType);
 
-            foreach (var path in pathes)
+            foreach (var path in paths)
             {
                 var item = new SourceItem(path, ActiveSourceList);
 
@@ -687,14 +687,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
             SelectedExportDeviceWriterIndex = ExportDeviceWriterList.Length > 0 ? 0 : -1;
         }
 
-        private bool PathValidation(List<String> pathes)
+        private bool PathValidation(List<String> paths)
         {
             if(BurnImageType == BurnImageType.VideoTs)
             {
                 bool result = false;
-                if(pathes != null && pathes.Count > 0)
+                if(paths != null && paths.Count > 0)
                 {
-                    result = ExportUtils.IsVideoTSFolder(pathes[0]) || ExportUtils.IsBDMVFolder(pathes[0]);
+                    result = ExportUtils.IsVideoTSFolder(paths[0]) || ExportUtils.IsBDMVFolder(paths[0]);
                     if (!result)
                     {
                         _errorHandler.ReportModalError(null,

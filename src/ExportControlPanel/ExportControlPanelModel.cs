@@ -19,10 +19,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
         private readonly string _targetVideoFolderPathId = "target_video_folder_path";
         private readonly string _targetAudioFolderPathId = "target_audio_folder_path";
         private readonly string _enableAutonamingId = "enable_autonaming_id";
-        private readonly string _traggerAcousticNotificationId = "trigger_acoustic_notification";
-        private readonly string _traggerPCShutdownId = "trigger_pc_shutdown";
-        private readonly string _traggerOpenResultFolderId = "trigger_open_result_folder";
-        private readonly string _traggerAddToDatabaseId = "trigger_add_to_database";
+        private readonly string _triggerAcousticNotificationId = "trigger_acoustic_notification";
+        private readonly string _triggerPCShutdownId = "trigger_pc_shutdown";
+        private readonly string _triggerOpenResultFolderId = "trigger_open_result_folder";
+        private readonly string _triggerAddToDatabaseId = "trigger_add_to_database";
         private readonly string _targetMyDVDFolderPathId = "target_mydvd_folder_path";
 
         private readonly Guid _guid = new Guid("{C169F325-6368-4B56-8A5A-D83F22D1CDC1}");
@@ -82,10 +82,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
             prop.Name = "ExportSettings";
             prop.AddProperty(new ValuePropertyString(_targetFilePathId, "Traget File Name", "Hint", "Default.dat", true, true, false, false, "defaultfolderpath", null));
             prop.AddProperty(new ValuePropertyBool(_enableAutonamingId, "Autonaming Id", "Hint", false, true, true, false, null, null));
-            prop.AddProperty(new ValuePropertyBool(_traggerAcousticNotificationId, "Trigger acoustic notification", "Hint", false, true, true, false, null, null));
-            prop.AddProperty(new ValuePropertyBool(_traggerAddToDatabaseId, "Trigger add to database", "Hint", false, true, true, false, null, null));
-            prop.AddProperty(new ValuePropertyBool(_traggerOpenResultFolderId, "Trigger aopen result folder", false, true, true, false, null, null));
-            prop.AddProperty(new ValuePropertyBool(_traggerPCShutdownId, "Trigger PC shutdown", "Hint", false, true, true, false, null, null));
+            prop.AddProperty(new ValuePropertyBool(_triggerAcousticNotificationId, "Trigger acoustic notification", "Hint", false, true, true, false, null, null));
+            prop.AddProperty(new ValuePropertyBool(_triggerAddToDatabaseId, "Trigger add to database", "Hint", false, true, true, false, null, null));
+            prop.AddProperty(new ValuePropertyBool(_triggerOpenResultFolderId, "Trigger aopen result folder", false, true, true, false, null, null));
+            prop.AddProperty(new ValuePropertyBool(_triggerPCShutdownId, "Trigger PC shutdown", "Hint", false, true, true, false, null, null));
             prop.AddProperty(new ValuePropertyString(_targetVideoFolderPathId, "Traget Video Folder Directory", "Hint", windowsOnMyComputer, true, true, false, false, "defaultfolderpath", null));
             prop.AddProperty(new ValuePropertyString(_targetAudioFolderPathId, "Traget Audio Folder Directory", "Hint", musicOnMyComputer, true, true, false, false, "defaultfolderpath", null));
             prop.AddProperty(new ValuePropertyString(_targetMyDVDFolderPathId, "Traget MyDVD Folder Directory", "Hint", videosOnMyComputer, true, true, false, false, "defaultfolderpath", null));
@@ -152,12 +152,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
         {
             get
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerAddToDatabaseId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerAddToDatabaseId);
                 return prop != null && prop.Value;
             }
             set
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerAddToDatabaseId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerAddToDatabaseId);
                 if (prop.Value != value)
                 {
                     prop.Value = value;
@@ -170,12 +170,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
         {
             get
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerOpenResultFolderId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerOpenResultFolderId);
                 return prop != null && prop.Value;
             }
             set
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerOpenResultFolderId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerOpenResultFolderId);
                 if (prop.Value != value)
                 {
                     prop.Value = value;
@@ -188,12 +188,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
         {
             get
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerPCShutdownId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerPCShutdownId);
                 return prop != null && prop.Value;
             }
             set 
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerPCShutdownId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerPCShutdownId);
                 if (prop.Value != value)
                 {
                     prop.Value = value;
@@ -206,12 +206,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
         {
             get
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerAcousticNotificationId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerAcousticNotificationId);
                 return prop != null && prop.Value;
             }
             set
             {
-                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_traggerAcousticNotificationId);
+                ValuePropertyBool prop = GetBagProperty<ValuePropertyBool>(_triggerAcousticNotificationId);
                 if (prop.Value != value)
                 {
                     prop.Value = value;

@@ -245,7 +245,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
             return base.Shutdown();
         }
 
-        public void SelectDiscname(string discName)
+        public void SelectDiscName(string discName)
         {
             if (String.IsNullOrEmpty(discName))
             {

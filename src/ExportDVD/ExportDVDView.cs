@@ -93,7 +93,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
             }
             set
             {
-                ExportDVDModel.SelectDiscname(value);
+                ExportDVDModel.SelectDiscName(value);
             }
         }
 

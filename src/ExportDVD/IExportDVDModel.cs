@@ -30,7 +30,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
         string DiscName { get; }
 
         #endregion
-        void SelectDiscname(String discName);
+        void SelectDiscName(String discName);
         void SelectDeviceWriter(IExportDeviceWriter deviceWriter);
         void SelectTargetSizeType(ExportParameterValue targetSizeType);
     }

@@ -14,7 +14,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string description = string.Empty;
-            string time_description = string.Empty;
+            string timeDescription = string.Empty;
             ulong totalSize;
             uint totalTime;
             ulong designMenuPartialSize;
@@ -36,15 +36,15 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
             if (isPartialDesignMenu)
             {
                 description = DescriptionHelper.GetSizeDescription(totalSize, false);
-                time_description = ExportUtils.GetTimeDescription(totalTime);
+                timeDescription = ExportUtils.GetTimeDescription(totalTime);
             }
             else
             {
                 description = DescriptionHelper.GetSizeDescription(totalSize - designMenuPartialSize, false);
-                time_description = ExportUtils.GetTimeDescription(totalTime - designMenuPartialTime);
+                timeDescription = ExportUtils.GetTimeDescription(totalTime - designMenuPartialTime);
             }
 
-            return string.Format("{0} = {1}", description, time_description);
+            return string.Format("{0} = {1}", description, timeDescription);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

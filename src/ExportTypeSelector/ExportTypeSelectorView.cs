@@ -109,12 +109,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
         {
             if (ExportTypes != null && ExportTypes.Count > 0)
             {
-                Guid? dafaultType = TypeSelectorModel.GetExportType();
-                if (SelectedExportType == null && dafaultType != null)
+                Guid? defaultType = TypeSelectorModel.GetExportType();
+                if (SelectedExportType == null && defaultType != null)
                 {
                     foreach (ExportTypeUIEntity exportType in ExportTypes)
                     {  
-                        if (dafaultType == exportType.Guid)
+                        if (defaultType == exportType.Guid)
                         {
                             this.SelectedExportType = exportType;
                             selectedType = SelectedExportType.Name;

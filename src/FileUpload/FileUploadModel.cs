@@ -291,15 +291,15 @@ namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 			IULSParameterSet jobParams = job.TransferParameters;
 			if (jobParams != null)
 			{
-				string spaceAvaliableStr = jobParams.GetParameter("SpaceAvailable");
-				UInt64 spaceavaliable = 0;
-				if (spaceAvaliableStr != null && UInt64.TryParse(spaceAvaliableStr, out spaceavaliable) == true)
+				string spaceAvailableStr = jobParams.GetParameter("SpaceAvailable");
+				UInt64 spaceAvailable = 0;
+				if (spaceAvailableStr != null && UInt64.TryParse(spaceAvailableStr, out spaceAvailable) == true)
 				{
-					spaceavaliable *= 1024;
-					if ( job.FileTransferItemList.TotalFileSize > spaceavaliable )
+					spaceAvailable *= 1024;
+					if ( job.FileTransferItemList.TotalFileSize > spaceAvailable )
 					{
 						string message = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.FileUpload.Model.NotEnoughSpace");
-						string spacesize = JohanssonTools.DescriptionHelper.GetSizeDescription(spaceavaliable, true);
+						string spacesize = JohanssonTools.DescriptionHelper.GetSizeDescription(spaceAvailable, true);
 						stateMessage = string.Format(message, spacesize, uploadProviderName);
 						State = FileUploadModelState.UploadError;
 						return false;

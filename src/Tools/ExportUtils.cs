@@ -72,20 +72,20 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
             return false;
         }
 
-        public static bool IsParameterExist(IOperatorProperty operatorProeprty,
+        public static bool IsParameterExist(IOperatorProperty operatorProperty,
             int parameterId)
         {
-            var parameter = operatorProeprty.GetParameter(parameterId);
+            var parameter = operatorProperty.GetParameter(parameterId);
             return (parameter != null);
         }
 
-        public static T GetParameterValue<T>(IOperatorProperty operatorProeprty,
+        public static T GetParameterValue<T>(IOperatorProperty operatorProperty,
             int parameterId)
         {
             T value = default(T);
-            if( null != operatorProeprty )
+            if( null != operatorProperty )
             {
-                var parameter = operatorProeprty.GetParameter(parameterId);
+                var parameter = operatorProperty.GetParameter(parameterId);
                 if( null != parameter )
                 {
                     var typedValue = (TypedParameterValue<T>)parameter.InterpolatedValue(MTime.Zero);
@@ -181,8 +181,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
 
         public static uint DisplayError(System.Windows.Window owner, string caption, string text, uint mbFlags)
         {
-            var errohandler = PublicInterface.Get<IErrorHandler>();
-            if( errohandler == null )
+            var errorHandler = PublicInterface.Get<IErrorHandler>();
+            if( errorHandler == null )
                 throw new InvalidOperationException("Error handler");
 
             if( (mbFlags & ErrorHandlerConstants.MB_ICONWARNING) == ErrorHandlerConstants.MB_ICONWARNING )
@@ -202,7 +202,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
             else
                 buttons = ErrorModalOptions.OK;
 
-            ErrorModalResponse res = errohandler.ReportModalError(owner, "Export", text, caption, buttons);
+            ErrorModalResponse res = errorHandler.ReportModalError(owner, "Export", text, caption, buttons);
 
             //ConvertResult
             uint returnValue = 0;

@@ -52,7 +52,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 		public void BurnDiscRendersTheVideoTsFolderAndWritesItToTheSelectedWritersDisc()
 		{
 			TestExportRoot root = Open(60);
-			root.ExportDVDModel.SelectDiscname("Holiday");
+			root.ExportDVDModel.SelectDiscName("Holiday");
 			bool modified = false;
 			// as ExportView's Burn disc does before it starts the export
 			root.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction(ExportParameterIds.BurnFlag, 1),
@@ -106,13 +106,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tests
 			TestExportRoot root = Open(60);
 			IExportDVDModel dvd = root.ExportDVDModel;
 
-			dvd.SelectDiscname("Holiday");
+			dvd.SelectDiscName("Holiday");
 			root.ExportFormatModel.SetPreset(1202);
 			Assert.Equal(dvd.DefaultDiscName, dvd.DiscName);
 			root.ExportFormatModel.SetPreset(1201);
 			Assert.Equal("Holiday", dvd.DiscName);
 
-			dvd.SelectDiscname("");
+			dvd.SelectDiscName("");
 			root.ExportFormatModel.SetPreset(1202);
 			root.ExportFormatModel.SetPreset(1201);
 			Assert.Equal("My Disc", dvd.DiscName);

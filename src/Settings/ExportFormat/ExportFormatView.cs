@@ -436,18 +436,18 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
 
                 if (IsTransformerEnabled(transformer, editorDescription) == true)
                 {
-                    string dispalyName = editorDescription != null ? editorDescription.name : transformer.name;
+                    string displayName = editorDescription != null ? editorDescription.name : transformer.name;
                   
                     string nullGuid = "a2aec445-36c2-46d2-b1e3-d993f77bb6c3";
                    
                     if (!isSmartFlag && transformer.ID.Operator.ToString().CompareTo(nullGuid) != 0)
                     {
-                        TransformerUIEntity transformerEntity = new TransformerUIEntity(dispalyName, transformer.ID, transformer.Presets);
+                        TransformerUIEntity transformerEntity = new TransformerUIEntity(displayName, transformer.ID, transformer.Presets);
                         transformersFiltered.Add(transformerEntity);
                     }
                     else if (isSmartFlag)
                     {
-                        TransformerUIEntity transformerEntity = new TransformerUIEntity(dispalyName, transformer.ID, transformer.Presets);
+                        TransformerUIEntity transformerEntity = new TransformerUIEntity(displayName, transformer.ID, transformer.Presets);
                         transformersFiltered.Add(transformerEntity);
                     }
                 }

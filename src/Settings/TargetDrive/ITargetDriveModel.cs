@@ -5,8 +5,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive {
       IModel
    {
       #region Events
-      event TargetDriveModel.FolderRequestEventHandler QuaryFolder;
-      event TargetDriveModel.SaveDialogEventHandler QuarySaveDialog;
+      event TargetDriveModel.FolderRequestEventHandler QueryFolder;
+      event TargetDriveModel.SaveDialogEventHandler QuerySaveDialog;
       event TargetDriveModel.FileAlreadyExistEventHandler FileAlreadyExist;
       #endregion
 

@@ -66,8 +66,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
 
         #region Events
 
-        public event FolderRequestEventHandler QuaryFolder;
-        public event SaveDialogEventHandler QuarySaveDialog;
+        public event FolderRequestEventHandler QueryFolder;
+        public event SaveDialogEventHandler QuerySaveDialog;
         public event FileAlreadyExistEventHandler FileAlreadyExist;
 
         #endregion
@@ -183,7 +183,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
             FolderRequestEventArgs args = new FolderRequestEventArgs();
             args.DefaultFolder = CurrentDirectory;
 
-            FolderRequestEventHandler handler = QuaryFolder;
+            FolderRequestEventHandler handler = QueryFolder;
             if (handler != null)
             {
                 handler(this, args);
@@ -384,7 +384,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
             saveArgs.DefaultFolder = directory;
             saveArgs.FileName = Path.GetFileName(targetPath);
             saveArgs.Filter = string.IsNullOrEmpty(extension) ? "*.*|*.*" : "*" + extension + "|*" + extension;
-            SaveDialogEventHandler saveHandler = QuarySaveDialog;
+            SaveDialogEventHandler saveHandler = QuerySaveDialog;
             if (saveHandler != null)
             {
                 saveHandler(this, saveArgs);

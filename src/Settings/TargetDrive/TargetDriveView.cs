@@ -127,8 +127,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
             _userControl.DataContext = this;
 
             TargetDriveModel.PropertyChanged += OnTargetDriveModelPropertyChanged;
-            TargetDriveModel.QuaryFolder += OnQuaryFolder;
-            TargetDriveModel.QuarySaveDialog += OnQuarySaveDialog;
+            TargetDriveModel.QueryFolder += OnQueryFolder;
+            TargetDriveModel.QuerySaveDialog += OnQuerySaveDialog;
             TargetDriveModel.FileAlreadyExist += OnFileAlreadyExist;
 
             base.Initialize(info);
@@ -137,8 +137,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
         public override void Shutdown()
         {
             TargetDriveModel.PropertyChanged -= OnTargetDriveModelPropertyChanged;
-            TargetDriveModel.QuaryFolder -= OnQuaryFolder;
-            TargetDriveModel.QuarySaveDialog -= OnQuarySaveDialog;
+            TargetDriveModel.QueryFolder -= OnQueryFolder;
+            TargetDriveModel.QuerySaveDialog -= OnQuerySaveDialog;
             TargetDriveModel.FileAlreadyExist -= OnFileAlreadyExist;
 
             base.Shutdown();
@@ -167,7 +167,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
             }
         }
 
-        private void OnQuaryFolder(object sender, FolderRequestEventArgs e)
+        private void OnQueryFolder(object sender, FolderRequestEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
             dialog.Description = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive.FolderBrowserDialog.Description");
@@ -180,7 +180,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive
             dialog.Dispose();
         }
 
-        private void OnQuarySaveDialog(object sender, SaveDialogEventArgs e)
+        private void OnQuerySaveDialog(object sender, SaveDialogEventArgs e)
         {
             Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
             dialog.Title = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.TargetDrive.SaveFileDialog.Title");

@@ -211,12 +211,12 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
                     FileInfo fileInfo = new FileInfo(targetFilePath);
                     long fileSize = fileInfo.Length;
 
-                    MediaImportJobSummary jobSummmary = new MediaImportJobSummary();
-                    jobSummmary.TotalFileCount = 1;
-                    jobSummmary.TotalByteCount = fileSize;
+                    MediaImportJobSummary jobSummary = new MediaImportJobSummary();
+                    jobSummary.TotalFileCount = 1;
+                    jobSummary.TotalByteCount = fileSize;
 
                     // Create job summary
-                    mediaImportService.BeginJob(jobSummmary);
+                    mediaImportService.BeginJob(jobSummary);
 
                     // Prepare file import
                     MediaImportFileMetaData metaData = new MediaImportFileMetaData();
