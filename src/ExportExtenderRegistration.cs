@@ -29,7 +29,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
 	{
 		public override Error GetDependencies(out string [] depending, out string [] publishing)
 		{
-			depending = dependon;
+			depending = dependencies;
 			publishing = publish;
 			return Error.NoError;
 		}
@@ -218,7 +218,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
 		private ExportPlugin _exportPlugin;
 
-		static string [] dependon = new string [] {
+		static string [] dependencies = new string [] {
 			"IDesktop"
 		,	"MediaBrowserComponents"
 		,	 "ITransformer"

@@ -630,9 +630,9 @@ namespace Braveren.NGStudio.EditorComponents.Export {
             _exportStateManager.Stop();
             _dispatcher.BeginInvoke(new Action(() =>
               {
-                var handler2 = ShowMessage;
-                if (handler2 != null)
-                  handler2(LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/NotEnoughSpaceMessage2"));
+                var handler = ShowMessage;
+                if (handler != null)
+                  handler(LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export/NotEnoughSpaceMessage2"));
 
               }));
           }
@@ -912,54 +912,54 @@ namespace Braveren.NGStudio.EditorComponents.Export {
               //width
               type = 1;
               int width = (int)SmartParseDll.GetVideoInfo((char)type);
-              XmlElement videoParameterEle1 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='0']");
-              videoParameterEle1.SetAttribute("value", width.ToString());
+              XmlElement widthElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='0']");
+              widthElement.SetAttribute("value", width.ToString());
 
               //Height
               type = 2;
               int height = (int)SmartParseDll.GetVideoInfo((char)type);
-              XmlElement videoParameterEle2 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='1']");
-              videoParameterEle2.SetAttribute("value", height.ToString());
+              XmlElement heightElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='1']");
+              heightElement.SetAttribute("value", height.ToString());
 
               //Bit Rate
               type = 0;
               int videoBitRate = (int)SmartParseDll.GetVideoInfo((char)type);
-              XmlElement videoParameterEle5 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='5']");
-              videoParameterEle5.SetAttribute("value", videoBitRate.ToString());
+              XmlElement videoTypeElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='5']");
+              videoTypeElement.SetAttribute("value", videoBitRate.ToString());
 
               //Video Fps
               type = 3;
               int videoFps = (int)SmartParseDll.GetVideoInfo((char)type);
-              XmlElement videoParameterEle1_bitrate = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='61']");
-              videoParameterEle1_bitrate.SetAttribute("value", videoFps.ToString());
+              XmlElement bitRateElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='61']");
+              bitRateElement.SetAttribute("value", videoFps.ToString());
 
               //Video BitRate
               type = 4;
               double videoFps1 = SmartParseDll.GetVideoInfo((char)type);
-              XmlElement videoParameterEle1_Fps1 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='30']");
-              videoParameterEle1_Fps1.SetAttribute("value", videoFps1.ToString());
+              XmlElement fpsElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='30']");
+              fpsElement.SetAttribute("value", videoFps1.ToString());
               BufferQueDll.SetCheckStatus(true);
             }
             else {
-              XmlElement videoParameterEle1 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='0']");
-              if (videoParameterEle1 != null) {
-                videoParameterEle1.SetAttribute("value", mVideoWidth.ToString());
+              XmlElement widthElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='0']");
+              if (widthElement != null) {
+                widthElement.SetAttribute("value", mVideoWidth.ToString());
               }
-              XmlElement videoParameterEle2 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='1']");
-              if (videoParameterEle2 != null) {
-                videoParameterEle2.SetAttribute("value", mVideoHeight.ToString());
+              XmlElement heightElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='1']");
+              if (heightElement != null) {
+                heightElement.SetAttribute("value", mVideoHeight.ToString());
               }
-              XmlElement videoParameterEle5 = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='5']");
-              if (videoParameterEle5 != null) {
-                videoParameterEle5.SetAttribute("value", mVideoType.ToString());
+              XmlElement videoTypeElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='5']");
+              if (videoTypeElement != null) {
+                videoTypeElement.SetAttribute("value", mVideoType.ToString());
               }
-              XmlElement videoParameterEle1_bitrate = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='61']");
-              if (videoParameterEle1_bitrate != null) {
-                videoParameterEle1_bitrate.SetAttribute("value", mVideoBitRate.ToString());
+              XmlElement bitRateElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='61']");
+              if (bitRateElement != null) {
+                bitRateElement.SetAttribute("value", mVideoBitRate.ToString());
               }
-              XmlElement videoParameterEle1_Fps = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='30']");
-              if (videoParameterEle1_Fps != null) {
-                videoParameterEle1_Fps.SetAttribute("value", mVideoFps.ToString());
+              XmlElement fpsElement = (XmlElement)preset.XML.SelectSingleNode("Preset/Value[@id='30']");
+              if (fpsElement != null) {
+                fpsElement.SetAttribute("value", mVideoFps.ToString());
               }
               BufferQueDll.SetCheckStatus(false);
             }

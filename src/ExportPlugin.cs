@@ -553,12 +553,12 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
                 foreach (IULSProvider provider in providerList)
                 {
-                    ItemAction action1 = new ItemAction();
-                    action1.Label = label + '|' + provider.Name;
-                    action1.Tag = provider.Name;
-                    action1.ActionCallback = new ItemActionCallback(OnItemUpload);
+                    ItemAction providerAction = new ItemAction();
+                    providerAction.Label = label + '|' + provider.Name;
+                    providerAction.Tag = provider.Name;
+                    providerAction.ActionCallback = new ItemActionCallback(OnItemUpload);
 
-                    actions.Add(action1);
+                    actions.Add(providerAction);
                 }
             }
 

@@ -872,21 +872,21 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
                 using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportView.Initialize.TypeSelector"))
                 {
-                    IView _exportTypeIView = FindView("ExportTypeSelectorView", false);
-                    _userControl.ExportTypeSelectorPresenter.Content = _exportTypeIView.UIElement;
+                    IView exportTypeSelectorView = FindView("ExportTypeSelectorView", false);
+                    _userControl.ExportTypeSelectorPresenter.Content = exportTypeSelectorView.UIElement;
                 }
                 using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportView.Initialize.ExportFormat"))
                 {
-                    IView _exportFormatIView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
+                    IView exportFormatView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
                         new MvViewHint(MvExpertLevel.Expert, "ExportFormatView"));
-                    AddNestedView(_exportFormatIView);
-                    _userControl.ExportFormatPresenter.Content = _exportFormatIView.UIElement;
+                    AddNestedView(exportFormatView);
+                    _userControl.ExportFormatPresenter.Content = exportFormatView.UIElement;
                 }
                 using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportView.Initialize.advExportFormat"))
                 {
-                    IView _AdvexportFormatIView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
+                    IView advancedExportFormatView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
                         new MvViewHint(MvExpertLevel.Expert, "AdvancedExportFormatView"));
-                    AddNestedView(_AdvexportFormatIView);
+                    AddNestedView(advancedExportFormatView);
 
                 }
                 _exportingPreviewView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.ExportProgress.ExportProgressModel), false),
@@ -903,17 +903,17 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
                 using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportView.Initialize.exportFormatDetails"))
                 {
-                    IView _exportDetailsIView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
+                    IView exportFormatDetailsView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
                         new MvViewHint(MvExpertLevel.Expert, "ExportFormatDetailsView"));
-                    AddNestedView(_exportDetailsIView);
-                    _userControl.ExportFormatDetailsPresenter.Content = _exportDetailsIView.UIElement;
+                    AddNestedView(exportFormatDetailsView);
+                    _userControl.ExportFormatDetailsPresenter.Content = exportFormatDetailsView.UIElement;
                 }
 
                 using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportView.Initialize.advExportFormatDetails"))
                 {
-                    IView _AdvexportDetailsIFormatView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
+                    IView advancedExportFormatDetailsView = ModelViewManager.GetView(ExportModel.FindModel(typeof(Export.Settings.ExportFormat.ExportFormatModel), false),
                         new MvViewHint(MvExpertLevel.Expert, "AdvancedExportFormatDetailsView"));
-                    AddNestedView(_AdvexportDetailsIFormatView);
+                    AddNestedView(advancedExportFormatDetailsView);
 
                 }
                 this._exportFormatView = FindRootView().FindView("ExportFormatView", false) as ExportFormatView;

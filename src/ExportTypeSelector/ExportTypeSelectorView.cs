@@ -39,7 +39,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
             get { return GetExportType(); }
             set
             {
-                ExportTypeUIEntity exportTypeUIEntity = GetExportType2(value.Guid);
+                ExportTypeUIEntity exportTypeUIEntity = FindExportType(value.Guid);
 
                 if (exportTypeUIEntity != null)
                 {
@@ -68,7 +68,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
             _userControl = new ExportTypeSelectorControl();
         }
 
-        private ExportTypeUIEntity GetExportType2(Guid targetType)
+        private ExportTypeUIEntity FindExportType(Guid targetType)
         {
             ExportTypeUIEntity exportTypeUIEntity = null;
 

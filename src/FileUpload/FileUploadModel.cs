@@ -199,13 +199,13 @@ namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 			}
 
 			// Add Items to Job
-			IULSFileTransferItemList list2 = job.FileTransferItemList;
+			IULSFileTransferItemList transferItems = job.FileTransferItemList;
 			foreach (AssetUploadDetail assetdetail in assetdetails)
 			{
 				if(assetdetail.State == AssetUploadState.pending)
 				{
-					int jobindex = list2.AddFileTransferItem(assetdetail.FileName);
-					IULSFileTransferItem item = list2.GetFileTransferItem((uint)jobindex);
+					int jobindex = transferItems.AddFileTransferItem(assetdetail.FileName);
+					IULSFileTransferItem item = transferItems.GetFileTransferItem((uint)jobindex);
 					if (item == null)
 					{
 						assetdetail.State = AssetUploadState.skipped;

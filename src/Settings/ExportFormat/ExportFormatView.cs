@@ -601,24 +601,24 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             {
                 bool smartFlag = true;
 
-                bool param = true;
+                bool isS3DVisible = true;
 
-                bool judge = false;
+                bool isStereoscopic = false;
 
                 VideoFormat videoformat = this.ExportFormatModel.ExportVideoFormat;
 
                 if (videoformat.StereoscopicType != null && videoformat.StereoscopicType.Value != StereoscopicType.None
                     && !this.ExportFormatModel.IsCloudExport)
                 {
-                    judge = true;
+                    isStereoscopic = true;
                 }
 
-                param = (S3DTypes.Count > 0) ? (judge) : (false);
+                isS3DVisible = (S3DTypes.Count > 0) ? (isStereoscopic) : (false);
 
                 smartFlag = ((ExportTypeSelector.ExportTypeSelectorView.smartFlag) && (!this.ExportFormatModel.IsCloudExport) && (!IsAdvancedView)
                         && (Settings.ExportFormat.ExportFormatModel.chooseSmartFlag) && (ExportModel.judgeSmartFlag));
 
-                return (smartFlag && !param);
+                return (smartFlag && !isS3DVisible);
             }
         }
 
@@ -648,24 +648,24 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
         {
             get
             {   
-                bool judge = false;
-                bool param = false;
+                bool isStereoscopic = false;
+                bool isVisible = false;
 
                 VideoFormat videoformat = this.ExportFormatModel.ExportVideoFormat;
 
                 if (videoformat.StereoscopicType != null && videoformat.StereoscopicType.Value != StereoscopicType.None
                     && !this.ExportFormatModel.IsCloudExport)
                 {
-                    judge = true;
+                    isStereoscopic = true;
                 }
 
-                param = (S3DTypes.Count > 0) ? (judge) : (false);
+                isVisible = (S3DTypes.Count > 0) ? (isStereoscopic) : (false);
                 
-                if (param == true)
+                if (isVisible == true)
                 {
                     BufferQueDll.SetCheckStatus(false);
                 }
-                return param;
+                return isVisible;
             }
 
         }
