@@ -771,8 +771,8 @@ namespace Braveren.NGStudio.EditorComponents.Export {
         var model = _triggerActionModel as TriggerActionModel;
         if (model != null)
         {
-          Guid stabilizerOperator = _transformerService.CurrentTransformer.Operator;
-          model.EnabledStateAddObjectIntoDatabase = (stabilizerOperator != _RealMediaGuid) && (stabilizerOperator != _FlashVideoGuid);
+          Guid transformerOperator = _transformerService.CurrentTransformer.Operator;
+          model.EnabledStateAddObjectIntoDatabase = (transformerOperator != _RealMediaGuid) && (transformerOperator != _FlashVideoGuid);
         }
       }
     }

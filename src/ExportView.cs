@@ -303,8 +303,8 @@ namespace Braveren.NGStudio.EditorComponents.Export
             {
                 var exportActions = new OperatorInterpolationAction[] 
                 {ExportUtils.GetInterpolationAction(303, 1)};
-                bool normalize = false;
-                ExportModel.ExecuteInterpolationCommand(exportActions, false, ref normalize);
+                bool modifiedByValidation = false;
+                ExportModel.ExecuteInterpolationCommand(exportActions, false, ref modifiedByValidation);
             }
             ExecuteExportCommand(ExportProcessType.BurnDisc);
         }
@@ -315,8 +315,8 @@ namespace Braveren.NGStudio.EditorComponents.Export
             {
                 var exportActions = new OperatorInterpolationAction[] 
                 {ExportUtils.GetInterpolationAction(303, 0)};
-                bool normalize = false;
-                ExportModel.ExecuteInterpolationCommand(exportActions, false, ref normalize);
+                bool modifiedByValidation = false;
+                ExportModel.ExecuteInterpolationCommand(exportActions, false, ref modifiedByValidation);
             }
             ExecuteExportCommand(ExportProcessType.CreateImage);
         }
@@ -346,8 +346,8 @@ namespace Braveren.NGStudio.EditorComponents.Export
                             defTitle = RemoveExtension(ExportModel.SourceName);
                         }
                         var exportActions = new OperatorInterpolationAction[] { ExportUtils.GetInterpolationAction(TitleNameID, defTitle) };
-                        bool normalize = false;
-                        ExportModel.ExecuteInterpolationCommand(exportActions, false, ref normalize);                 
+                        bool modifiedByValidation = false;
+                        ExportModel.ExecuteInterpolationCommand(exportActions, false, ref modifiedByValidation);                 
                     }
                     else
                     {
@@ -963,9 +963,9 @@ namespace Braveren.NGStudio.EditorComponents.Export
             _webAppInteractionFinished.Set();
         }
 
-        public void saveParentID(string pickeredID)
+        public void saveParentID(string folderId)
         {
-            parentID = pickeredID;
+            parentID = folderId;
         }
 
         private void ProgressModelQueryLogin(object sender, QueryLoginEventArgs e)
@@ -977,24 +977,24 @@ namespace Braveren.NGStudio.EditorComponents.Export
                     _userControl.bindExportInfoList(_exportFormatView.SelectedTransformer.Name, e.Is3DFormat);
                     _webAppInteractionFinished.Reset();
                     int cloudServiceIndex = 0;
-                    string ProviderWebPictureUrl = System.AppDomain.CurrentDomain.BaseDirectory;
+                    string providerWebPicturePath = System.AppDomain.CurrentDomain.BaseDirectory;
                     switch (_exportFormatView.SelectedTransformer.Name)
                     {
                         case "YouTube":
                             cloudServiceIndex = 0;
-                            ProviderWebPictureUrl += "resource\\Cloud\\youtubeLogo_Mobile_Dark.png";
+                            providerWebPicturePath += "resource\\Cloud\\youtubeLogo_Mobile_Dark.png";
                             break;
                         case "Facebook":
                             cloudServiceIndex = 1;
-                            ProviderWebPictureUrl += "resource\\Cloud\\faceBook_Desktop.png";
+                            providerWebPicturePath += "resource\\Cloud\\faceBook_Desktop.png";
                             break;
                         case "Vimeo":
                             cloudServiceIndex = 3;
-                            ProviderWebPictureUrl += "resource\\Cloud\\vimeo_Desktop.png";
+                            providerWebPicturePath += "resource\\Cloud\\vimeo_Desktop.png";
                             break;
                         case "Box":
                             cloudServiceIndex = 4;
-                            ProviderWebPictureUrl += "resource\\Cloud\\box_Desktop.png";
+                            providerWebPicturePath += "resource\\Cloud\\box_Desktop.png";
                             break;
 
                     }
@@ -1004,7 +1004,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                     e.CustomData = (IntPtr)cloudServiceIndex;
                     if (responseCode == GLSS.USS_RESPONSE.E_NOERROR)
                     {
-                        ProviderWebPicture = ProviderWebPictureUrl;
+                        ProviderWebPicture = providerWebPicturePath;
                         ProviderWebName = service.getServiceUserName();
                         TextBoxTitleAssignment = RemoveExtension(ExportModel.SourceName);
                         SetStartPublishingButtonEnabled(true);

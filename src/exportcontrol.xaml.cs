@@ -26,31 +26,31 @@ namespace Braveren.NGStudio.EditorComponents.Export
             this.InitializeComponent();
             ExportControl.isExportLoading = true;
             showLoading.exportControl = this;
-            bindUserType();
+            bindFormatLists();
         }
 
-        void bindUserType()
+        void bindFormatLists()
         {
             comboBoxPrivacy.SelectedValuePath = "Id";
             comboBoxPrivacy.DisplayMemberPath = "Name";
-            IList<ExportInfo> privacyList = new List<ExportInfo>
+            IList<ExportInfo> formatList = new List<ExportInfo>
             {
                 new ExportInfo(){ Id=0,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.Fastest360p")},
                 new ExportInfo(){ Id=1,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.Standard480p")},
                 new ExportInfo(){ Id=3,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.HD720p")},
                 new ExportInfo(){ Id=4,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.HD1080p")}
             };
-            comboBoxFormat.ItemsSource = privacyList;
+            comboBoxFormat.ItemsSource = formatList;
             comboBoxFormat.SelectedValuePath = "Id";
             comboBoxFormat.DisplayMemberPath = "Name";
             comboBoxFormat.SelectedIndex = 0;
 
-            IList<ExportInfo> FormatList = new List<ExportInfo>
+            IList<ExportInfo> format3DList = new List<ExportInfo>
             {
                 new ExportInfo(){ Id=0,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.Format3DStereoScopic")},
                 new ExportInfo(){ Id=1,Name=Braveren.LocalizationTools.LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.Format3DStereo3D")}
             };
-            comboBox3DFormat.ItemsSource = FormatList;
+            comboBox3DFormat.ItemsSource = format3DList;
             comboBox3DFormat.SelectedValuePath = "Id";
             comboBox3DFormat.DisplayMemberPath = "Name";
             comboBox3DFormat.SelectedIndex = 0;

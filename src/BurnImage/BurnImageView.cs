@@ -213,29 +213,29 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
             {
                 double sizeInByte = this.BurnImageModel.ActiveSourceListSize;
                 double size;
-                string sizestring;
+                string unitString;
                 
                 if (sizeInByte < 1024)
                 {
-                    sizestring = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/Byte");
+                    unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/Byte");
                     size = sizeInByte;
                 }
                 else if (sizeInByte < 1024 * 1024)
                 {
-                    sizestring = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/KByte");
+                    unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/KByte");
                     size = sizeInByte / 1024;
                 }
                 else if (sizeInByte < 1024 * 1024 * 1024)
                 {
-                    sizestring = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/MByte");
+                    unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/MByte");
                     size = sizeInByte / (1024 * 1024);
                 }
                 else
                 {
-                    sizestring = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/GByte");
+                    unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.SizeDescription/GByte");
                     size = sizeInByte / (1024 * 1024 * 1024);
                 }
-                return String.Format("{0:0.##} {1}", size, sizestring);
+                return String.Format("{0:0.##} {1}", size, unitString);
             }
         }
 

@@ -131,30 +131,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.Controls
 
 			double totalWedgeAngle;
 
-			Brush usedFill = (Brush)FindResource("Skin02_ExportChartBG_Brush");
-			Brush stroke = (Brush)FindResource("Skin02_ExportChartBG_Brush");
+			Brush freeStroke = (Brush)FindResource("Skin02_ExportChartBG_Brush");
+			Brush freeFill = (Brush)FindResource("Skin02_ExportChartBG_Brush");
 
 			totalWedgeAngle = CorrectWedgeAngle(childRemained * 360 / totalChildrenCount);
-
-			PieChartPiece usedPie = new PieChartPiece()
-			{
-				Radius = radius,
-				InnerRadius = innerRadius,
-				CentreX = radius,
-				CentreY = radius,
-				Stroke = usedFill,
-				WedgeAngle = totalWedgeAngle,
-				RotationAngle = currentAngle,
-				Fill = stroke
-			};
-
-			currentAngle += totalWedgeAngle;
-            canvas.Children.Insert(0, usedPie);
-
-			Brush acquiredFill = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
-			Brush acquiredStroke = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
-
-			totalWedgeAngle = CorrectWedgeAngle(childAcquired * 360 / totalChildrenCount);
 
 			PieChartPiece freePie = new PieChartPiece()
 			{
@@ -162,15 +142,35 @@ namespace Braveren.NGStudio.EditorComponents.Export.Controls
 				InnerRadius = innerRadius,
 				CentreX = radius,
 				CentreY = radius,
-				Stroke = acquiredFill,
+				Stroke = freeStroke,
 				WedgeAngle = totalWedgeAngle,
 				RotationAngle = currentAngle,
-				Fill = acquiredStroke
+				Fill = freeFill
+			};
+
+			currentAngle += totalWedgeAngle;
+            canvas.Children.Insert(0, freePie);
+
+			Brush usedStroke = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
+			Brush usedFill = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
+
+			totalWedgeAngle = CorrectWedgeAngle(childAcquired * 360 / totalChildrenCount);
+
+			PieChartPiece usedPie = new PieChartPiece()
+			{
+				Radius = radius,
+				InnerRadius = innerRadius,
+				CentreX = radius,
+				CentreY = radius,
+				Stroke = usedStroke,
+				WedgeAngle = totalWedgeAngle,
+				RotationAngle = currentAngle,
+				Fill = usedFill
 			};
 
 			currentAngle += totalWedgeAngle;
 
-            canvas.Children.Insert(0, freePie);
+            canvas.Children.Insert(0, usedPie);
 		}
 	}
 }

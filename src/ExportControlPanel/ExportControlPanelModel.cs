@@ -37,14 +37,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
             string windowsRoot = Environment.GetFolderPath(Environment.SpecialFolder.System);
 
             StringBuilder path = new StringBuilder(600);
-            string windowsOnMyComputer = string.Empty;
+            string myVideoOnMyComputer = string.Empty;
             if (SHGetFolderPath(IntPtr.Zero, CSIDL_MYVIDEO, IntPtr.Zero, 0, path) == 0)
             {
-                windowsOnMyComputer = path.ToString();
+                myVideoOnMyComputer = path.ToString();
             }
-            if (!FileUtil.IsDrivePathValid(windowsOnMyComputer))
+            if (!FileUtil.IsDrivePathValid(myVideoOnMyComputer))
             {
-                windowsOnMyComputer = Path.GetPathRoot(windowsRoot);
+                myVideoOnMyComputer = Path.GetPathRoot(windowsRoot);
             }
 
             string musicOnMyComputer = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
@@ -86,7 +86,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
             prop.AddProperty(new ValuePropertyBool(_triggerAddToDatabaseId, "Trigger add to database", "Hint", false, true, true, false, null, null));
             prop.AddProperty(new ValuePropertyBool(_triggerOpenResultFolderId, "Trigger aopen result folder", false, true, true, false, null, null));
             prop.AddProperty(new ValuePropertyBool(_triggerPCShutdownId, "Trigger PC shutdown", "Hint", false, true, true, false, null, null));
-            prop.AddProperty(new ValuePropertyString(_targetVideoFolderPathId, "Traget Video Folder Directory", "Hint", windowsOnMyComputer, true, true, false, false, "defaultfolderpath", null));
+            prop.AddProperty(new ValuePropertyString(_targetVideoFolderPathId, "Traget Video Folder Directory", "Hint", myVideoOnMyComputer, true, true, false, false, "defaultfolderpath", null));
             prop.AddProperty(new ValuePropertyString(_targetAudioFolderPathId, "Traget Audio Folder Directory", "Hint", musicOnMyComputer, true, true, false, false, "defaultfolderpath", null));
             prop.AddProperty(new ValuePropertyString(_targetMyDVDFolderPathId, "Traget MyDVD Folder Directory", "Hint", videosOnMyComputer, true, true, false, false, "defaultfolderpath", null));
 
@@ -104,7 +104,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportControlPanel
             {
                 if (string.IsNullOrEmpty(this.TargetVideoFolderPath) || !Path.IsPathRooted(this.TargetVideoFolderPath) || !Directory.Exists(this.TargetVideoFolderPath))
                 {
-                    this.TargetVideoFolderPath = windowsOnMyComputer;
+                    this.TargetVideoFolderPath = myVideoOnMyComputer;
                 }
                 if (string.IsNullOrEmpty(this.TargetAudioFolderPath) || !Path.IsPathRooted(this.TargetAudioFolderPath) || !Directory.Exists(this.TargetAudioFolderPath))
                 {

@@ -129,7 +129,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
             bool exportTypeSupported = false;
 
             // store the target type
-            Guid lockedTargetType = _transformerService.TargetType;
+            Guid savedTargetType = _transformerService.TargetType;
 
             // set the export type to be checked
             _transformerService.TargetType = exportTypeGuid;
@@ -141,7 +141,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportTypeSelector
             }
 
             // restore the target type
-            _transformerService.TargetType = lockedTargetType;
+            _transformerService.TargetType = savedTargetType;
 
             return exportTypeSupported;
         }

@@ -427,10 +427,10 @@ namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 		{
 			get
 			{
-				if (String.IsNullOrEmpty(_stateMessage))
-					_stateMessage = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.FileUpload.FileUploadProgressControl.StateHeader");
+				if (String.IsNullOrEmpty(_stateHeader))
+					_stateHeader = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.FileUpload.FileUploadProgressControl.StateHeader");
 				
-				return String.Format("{0}{1}", _stateMessage, _uploadMessage);
+				return String.Format("{0}{1}", _stateHeader, _uploadMessage);
 			}
 			set
 			{
@@ -439,7 +439,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.FileUpload
 			}
 		}
 		string _uploadMessage;
-		string _stateMessage;
+		string _stateHeader;
 
 		public double UploadProgress
 		{

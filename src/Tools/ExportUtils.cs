@@ -274,25 +274,25 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
         /// <returns>time description</returns>
         public static string GetTimeDescription(uint seconds)
         {
-            string secondsString;
+            string unitString;
             double time = (double)seconds;
 
             if( seconds < 60 )
             {
-                secondsString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Second");
+                unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Second");
             }
             else if( seconds < 60 * 60 )
             {
-                secondsString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Minute");
+                unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Minute");
                 time = time / 60;
             }
             else
             {
-                secondsString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Hour");
+                unitString = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.TimeDescription/Hour");
                 time = time / (60 * 60);
             }
 
-            return String.Format("{0:0.##} {1}", time, secondsString);
+            return String.Format("{0:0.##} {1}", time, unitString);
         }
 
         /// <summary>

@@ -171,19 +171,19 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
         }
         private void GetMediaDetail()
         {
-            IOperatorPropertyDescription Detail = ExportFormatModel.GetParameterMediaDetails();
+            IOperatorPropertyDescription description = ExportFormatModel.GetParameterMediaDetails();
             BraverenStudio.ParameterExportDescription.Clear();
-            if (Detail != null && Detail.Details != null && Detail.Details.Count > 6)
+            if (description != null && description.Details != null && description.Details.Count > 6)
             {
-                BraverenStudio.ParameterExportDescription.ExportVideoCodec = Detail.Details[0];
-                BraverenStudio.ParameterExportDescription.ExportAudioCodec = Detail.Details[1];
+                BraverenStudio.ParameterExportDescription.ExportVideoCodec = description.Details[0];
+                BraverenStudio.ParameterExportDescription.ExportAudioCodec = description.Details[1];
 
-                BraverenStudio.ParameterExportDescription.ExportWidth = Detail.Details[2];
-                BraverenStudio.ParameterExportDescription.ExportHeight = Detail.Details[3];
-                BraverenStudio.ParameterExportDescription.ExportBitrate = Detail.Details[4];
-                BraverenStudio.ParameterExportDescription.ExportFramerate = Detail.Details[5];
+                BraverenStudio.ParameterExportDescription.ExportWidth = description.Details[2];
+                BraverenStudio.ParameterExportDescription.ExportHeight = description.Details[3];
+                BraverenStudio.ParameterExportDescription.ExportBitrate = description.Details[4];
+                BraverenStudio.ParameterExportDescription.ExportFramerate = description.Details[5];
 
-                BraverenStudio.ParameterExportDescription.ExportScanType = Detail.Details[6];
+                BraverenStudio.ParameterExportDescription.ExportScanType = description.Details[6];
             }
         }
         
@@ -192,14 +192,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             VideoPresetDetails = String.Empty;
             AudioPresetDetails = String.Empty;
 
-            IOperatorPropertyDescription Detail = ExportFormatModel.GetParameterSetDetails();
+            IOperatorPropertyDescription description = ExportFormatModel.GetParameterSetDetails();
             GetMediaDetail();
 
-            if (Detail != null && Detail.Details.Count > 0)
+            if (description != null && description.Details.Count > 0)
             {
-                VideoPresetDetails = Detail.Details[0];
-                AudioPresetDetails = Detail.Details.Count > 1 ? Detail.Details[1] : String.Empty;
-                PresetDescription = Detail.Caption;
+                VideoPresetDetails = description.Details[0];
+                AudioPresetDetails = description.Details.Count > 1 ? description.Details[1] : String.Empty;
+                PresetDescription = description.Caption;
             }
             VideoPresetDetailsVisible = !String.IsNullOrEmpty(VideoPresetDetails) && !ExportFormatModel.IsCloudExport;
             AudioPresetDetailsVisible = !String.IsNullOrEmpty(AudioPresetDetails) && !ExportFormatModel.IsCloudExport;

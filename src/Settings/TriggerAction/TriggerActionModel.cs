@@ -199,8 +199,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
                 File.Exists(targetFilePath))
             {
                 bool isFileTarget = false;
-                Guid? targetDrive = _exportModel.ExportTypeSelectorModel.GetExportType();
-                if (targetDrive != null && targetDrive.Value == ExporterDefines.FileTargetGuid)
+                Guid? exportType = _exportModel.ExportTypeSelectorModel.GetExportType();
+                if (exportType != null && exportType.Value == ExporterDefines.FileTargetGuid)
                 {
                     isFileTarget = true;
                 }
@@ -251,7 +251,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void OnTransformerServiceTransformationFinished(object sender, TransformationFinishedEventArgs e)
+		void OnProgressModelTransformationFinished(object sender, TransformationFinishedEventArgs e)
 		{
 			// Transformation complete operation processing is skipped if transformation operation failed
 			if (e.IsSucceed)
@@ -347,7 +347,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
 				throw new System.InvalidOperationException("Can't get ExportModel");
 
 			// Subscribe transformation finish event
-			_exportModel.ProgressModel.TransformationFinished += OnTransformerServiceTransformationFinished;
+			_exportModel.ProgressModel.TransformationFinished += OnProgressModelTransformationFinished;
 
 			base.Initialize(info);
 		}
@@ -362,7 +362,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.TriggerAction
 			_controlPanel.PropertyChanged -= OnControlPanelPropertyChanged;
 
 			// Unscribe transformation finish event
-			_exportModel.ProgressModel.TransformationFinished -= OnTransformerServiceTransformationFinished;
+			_exportModel.ProgressModel.TransformationFinished -= OnProgressModelTransformationFinished;
 
 			// Free sound player handle
 			_soundPlayerAsync.FreeHandle();
