@@ -427,7 +427,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
 
       _exportCommandSequence = _comSeqManager.CreateCommandSequence(_exportDocument.Context, "ExportCollection Sequence");
 
-      if((bool)_transformerService.SetDocument(_exportDocument.DocumentId) == false) {
+      if(_transformerService.SetDocument(_exportDocument.DocumentId) == false) {
         throw new InvalidOperationException("Can't set document into transformer service");
       }
     }
@@ -522,7 +522,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
 
         // Command registry
         using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportModel.Initialize.CommandRegistry")) {
-          ICommandRegistry reg = (ICommandRegistry) PublicInterface.Get<ICommandRegistry>();
+          ICommandRegistry reg = PublicInterface.Get<ICommandRegistry>();
           if (reg == null) {
             throw new InvalidOperationException("Can not get command registry");
           }
@@ -532,7 +532,7 @@ namespace Braveren.NGStudio.EditorComponents.Export {
 
         // Command sequence manager
         using (new GBMess(DebugUser.Perf.Misc.OpenEditor, "ExportModel.Initialize.CommandSequenceManager")) {
-          ICommandSequenceManager seqManager = (ICommandSequenceManager) PublicInterface.Get<ICommandSequenceManager>();
+          ICommandSequenceManager seqManager = PublicInterface.Get<ICommandSequenceManager>();
           if (seqManager == null) {
             throw new InvalidOperationException("Can not get command sequence manager");
           }

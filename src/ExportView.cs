@@ -527,7 +527,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
                     list.Add(FindView("ExportFormatView", false) as IViewEnableState);
                     list.Add(FindView("ExportTypeSelectorView", false) as IViewEnableState);
                     list.Add(FindView("ExportDVDView", false) as IViewEnableState);
-                    list.Add(this as IViewEnableState);
+                    list.Add(this);
 
                     foreach (var item in list)
                     {
@@ -592,22 +592,22 @@ namespace Braveren.NGStudio.EditorComponents.Export
                 case ExportState.Running:
                     if (_exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid)
                     {
-                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancelUploadButton").ToString();
+                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancelUploadButton");
                     }
                     else
                     {
-                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancelExportButton").ToString();
+                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancelExportButton");
                     }
                     CustomToolTipService.SetContent(button, string.Empty);
                     break;
                 case ExportState.Cancelling:
                     if (_exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid)
                     {
-                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancellingUploadButton").ToString();
+                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancellingUploadButton");
                     }
                     else
                     {
-                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancellingExportButton").ToString();
+                        button.Content = LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.ExportControl.CancellingExportButton");
                     }
                     CustomToolTipService.SetContent(button, string.Empty);
                     break;
@@ -1037,9 +1037,8 @@ namespace Braveren.NGStudio.EditorComponents.Export
             }
             else
             {
-                string renderedFilePath = e.RenderedFilePath;
                 progressInfo = e.Login;
-                StartUpload(renderedFilePath, TextBoxTitleAssignment, TextBoxDescriptionAssignment, TextBoxPrivacyAssignment.ToString(), TextBoxTagAssignment);               
+                StartUpload(e.RenderedFilePath, TextBoxTitleAssignment, TextBoxDescriptionAssignment, TextBoxPrivacyAssignment.ToString(), TextBoxTagAssignment);               
             }
         }
 

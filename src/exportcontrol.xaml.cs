@@ -194,7 +194,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
 
         void UploadPicker(Picker picker, string pickername, IntPtr Handle)
         {
-            int filterindex = Convert.ToInt32(2);
+            int filterindex = 2;
             IPickerEntry selEntry = null;
             try
             {
@@ -220,8 +220,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             }
             string folderId = (selEntry is IPickerFolder) ? selEntry.Entry.Id : (selEntry.Entry.Parent as ICloudEntry).Id;
             (this.DataContext as ExportView).saveParentID(folderId);
-            string text = selEntry.Parent.ParseName;
-            this.textBoxDestination.Text = text;
+            this.textBoxDestination.Text = selEntry.Parent.ParseName;
         }
 
         #region IPickerCallback Members

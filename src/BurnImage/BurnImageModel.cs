@@ -610,8 +610,8 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
             var writer = sender as IExportDeviceWriter;
             if (writer == null)
             {
-                string message = string.Format("Internal error in writer_ExportEnded. " +
-                                               "Writer cannot be null");
+                string message = "Internal error in writer_ExportEnded. " +
+                                 "Writer cannot be null";
                 ExportDebug.Write(ExportDebugLevel.Error, message);
                 return;
             }
@@ -682,8 +682,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.BurnImage
 
         private void UpdateExportDeviceWriterList(IExportDeviceAccess da)
         {
-            List<IExportDeviceWriter> deviceWritersFromDa = da.DeviceWriters.ToList();
-            ExportDeviceWriterList = deviceWritersFromDa.ToArray();
+            ExportDeviceWriterList = da.DeviceWriters.ToArray();
             SelectedExportDeviceWriterIndex = ExportDeviceWriterList.Length > 0 ? 0 : -1;
         }
 

@@ -146,14 +146,14 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
         {
             _userControl.DataContext = this;
 
-            ((INotifyPropertyChanged)ExportFormatModel).PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+            ExportFormatModel.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
 
             base.Initialize(info);
         }
 
         public override void Shutdown()
         {
-            ((INotifyPropertyChanged)ExportFormatModel).PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+            ExportFormatModel.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
 
 
             base.Shutdown();

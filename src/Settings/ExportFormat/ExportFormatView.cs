@@ -249,11 +249,11 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             {
                 if (this.ExportFormatModel.IsCloudExport)
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.ActionCaption").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.ActionCaption");
                 }
                 else
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.PresetCaption").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.PresetCaption");
                 }
             }
         }
@@ -267,11 +267,11 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             {
                 if (this.ExportFormatModel.IsCloudExport)
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.ActionToolTip").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.ActionToolTip");
                 }
                 else
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.PresetToolTip").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.PresetToolTip");
                 }
             }
         }
@@ -285,11 +285,11 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
             {
                 if (this.ExportFormatModel.IsCloudExport)
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.DestinationCaption").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.DestinationCaption");
                 }
                 else
                 {
-                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.TransformerCaption").ToString();
+                    return LocalizationHelper.GetString("Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat.TransformerCaption");
                 }
             }
         }
