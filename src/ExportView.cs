@@ -302,7 +302,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             if (_exportStateManager.State == ExportState.Stopped)
             {
                 var exportActions = new OperatorInterpolationAction[] 
-                {ExportUtils.GetInterpolationAction(303, 1)};
+                {ExportUtils.GetInterpolationAction(ExportParameterIds.BurnFlag, 1)};
                 bool modifiedByValidation = false;
                 ExportModel.ExecuteInterpolationCommand(exportActions, false, ref modifiedByValidation);
             }
@@ -314,7 +314,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             if (_exportStateManager.State == ExportState.Stopped)
             {
                 var exportActions = new OperatorInterpolationAction[] 
-                {ExportUtils.GetInterpolationAction(303, 0)};
+                {ExportUtils.GetInterpolationAction(ExportParameterIds.BurnFlag, 0)};
                 bool modifiedByValidation = false;
                 ExportModel.ExecuteInterpolationCommand(exportActions, false, ref modifiedByValidation);
             }

@@ -36,7 +36,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportDVD
             Braveren.PinnacleServices.IExportModuleManager expMgr = PublicInterface.Get<Braveren.PinnacleServices.IExportModuleManager>();
             if (expMgr == null)
             {
-                ResDebug.wPrintf(458u, 0, "ExportDeviceManagerCtrl::Initialize:Cannot get implementation of IExportModuleManager\n");
+                ResDebug.wPrintf((uint)ExportDebugUser.System, (uint)ExportDebugLevel.Fatal, "ExportDeviceManagerCtrl::Initialize:Cannot get implementation of IExportModuleManager\n");
                 return;
             }
             _deviceManagerControl = expMgr.GetManagerControl();

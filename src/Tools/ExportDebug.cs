@@ -13,7 +13,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Tools
 {
     public static class ExportDebug
     {
-        private const uint USER_ID = 458;
+        private const uint USER_ID = (uint)ExportDebugUser.System;
 
         /// <summary>
         /// Write debug message

@@ -511,7 +511,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.Settings.ExportFormat
                         _selectedTransformerDispatcherOperation = _userControl.Dispatcher.BeginInvoke(
                             (Action)(() =>
                             {
-                                this.ExportFormatModel.SetTransformer(value == null ? new OperatorId() : value.OperatorId);
+                                this.ExportFormatModel.SetTransformer(value == null ? OperatorId.Empty : value.OperatorId);
 
                                 OnPropertyChanged("SelectedTransformer");
                             }));
