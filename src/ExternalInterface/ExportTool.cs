@@ -75,7 +75,7 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExternalInterface
             ShowModal(exportWindow);
         }
 
-        #region Burn disc and upload (disc/burn/upload issue)
+        #region Burn disc and upload
 
         /// <summary>
         /// Opens the burn disc dialog with the files as data disc and returns when it is closed
