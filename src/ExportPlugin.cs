@@ -44,7 +44,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             //
             ExportCommand = new StateModelCommand(new ModelCommandExecute(ExportCommandExec), new ModelCommandCanExecute(ExportCommandCanExec));
 
-            BurnDiscImageCommand = new StateModelCommand(new ModelCommandExecute(BurnDiscImageCommandExec), new ModelCommandCanExecute(BurnDVDCommandCanExec));
+            BurnDiscImageCommand = new StateModelCommand(new ModelCommandExecute(BurnDiscImageCommandExec), new ModelCommandCanExecute(BurnDiscImageCommandCanExec));
 
             UploadCommand = new StateModelCommand(new ModelCommandExecute(UploadCommandExec), new ModelCommandCanExecute(UploadCommandCanExec));
 
@@ -484,7 +484,7 @@ namespace Braveren.NGStudio.EditorComponents.Export
             }
         }
 
-        private bool BurnDVDCommandCanExec(object param)
+        private bool BurnDiscImageCommandCanExec(object param)
         {
             return true;
         }

@@ -13,17 +13,17 @@ namespace Braveren.NGStudio.EditorComponents.Export.ExportProgress
 
         public IView Create(IModel model, MvViewHint hint)
         {
-            IView presentControls = null;
+            IView view = null;
 
             if (Convert.ToString(hint.config) == "ExportProgressView")
             {
-                presentControls = new ExportProgressPreviewView();
+                view = new ExportProgressPreviewView();
             }
             else if (Convert.ToString(hint.config) == "ExportPreviewView")
             {
-                presentControls = new ExportPreviewView();
+                view = new ExportPreviewView();
             }
-                return presentControls;
+                return view;
         }
 
         public MvRanking GetRanking(IModel model, MvViewHint hint)
